@@ -259,7 +259,7 @@ public class ResetSettingsLauncher : FeatureLauncher
         try {
             var launcher = new BackupSettingsLauncher(this.StartupEnv, this.TaskDlgUtil, this.SilentMode, this.BackupSettings);
             launcher.Launch();
-            if (launcher.Result == ExportSettingsLauncher.ExportSettingResult.UserAborted) {
+            if (launcher.Result == ExportSettingsLauncher.ExportSettingResult.Cancelled) {
                 this.LogHelper.LogMessage("User cancels backup, quit silently");
                 return false;
             }

@@ -541,21 +541,21 @@ namespace Autodesk.AutoCAD.ValraTro
                     List<CustomizationElement> itemsToBeRemoved = new List<CustomizationElement>();
                     for (int i = 0; i < targetContainer.Count; i++)
                     {
-                        CustomizationElement targetItem = targetContainer[i];
-                        if (targetItem.ElementID != null)
+                        CustomizationElement targetChild = targetContainer[i];
+                        if (targetChild.ElementID != null)
                         {
-                            string currentTargetItemID = targetItem.ElementID;
+                            string currentTargetItemID = targetChild.ElementID;
                             if (PreserveTargetElementID)
                             {
                                 // if we preserve target's ids, no item will have the same id in the source collection
                                 // so compare against the id of the item in the source if such exist
-                                currentTargetItemID = GetMappingOldElementID(targetItem.ElementID);
+                                currentTargetItemID = GetMappingOldElementID(targetChild.ElementID);
                             }
 
                             // Items newer than the source release are kept even though the source
                             // lacks them.
                             if (sourceContainer.IndexOf(currentTargetItemID) < 0
-                                && !IsInHouseSWDModified(targetItem))
+                                && !IsInHouseSWDModified(targetChild))
                             {
                                 itemsToBeRemoved.Add(targetContainer[i]);
                             }

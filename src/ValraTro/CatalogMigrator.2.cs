@@ -3,12 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.IO;
 using Autodesk.AutoCAD.Windows.ToolPalette;
-using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Customization;
 using Autodesk.AutoCAD.CustomMigrator;
-using Autodesk.AutoCAD.ApplicationServices;
-using Autodesk.AutoCAD.DesignCenter;
-using Autodesk.AutoCAD.Runtime;
 using DrawingsColor = System.Drawing.Color;
 using System.Drawing.Imaging;
 

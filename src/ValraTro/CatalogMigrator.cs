@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using Autodesk.AutoCAD.Runtime;
 using Autodesk.AutoCAD.Windows.ToolPalette;
 
 using Autodesk.AutoCAD.CustomMigrator;

@@ -67,7 +67,7 @@ namespace Autodesk.AutoCAD.ValraTro
         {
             if (!StartupEnv.ProductRegRootKeyExists)
             {
-                System.Windows.MessageBox.Show(
+                System.Windows.Forms.MessageBox.Show(
                     string.Format(LocalResources.GetString("NOTICE_PRODUCT_MUST_BE_RUN"), StartupEnv.ProductName), 
                     LocalResources.GetString("UI_TITLE"));
 
