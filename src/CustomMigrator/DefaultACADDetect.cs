@@ -1,5 +1,3 @@
-using System;
-
 namespace Autodesk.AutoCAD.CustomMigrator
 {
     /// <summary>
@@ -8,11 +6,18 @@ namespace Autodesk.AutoCAD.CustomMigrator
     public class DefaultACADDetect
     {
         /// <summary>
-        /// The display name of the default source release.
+        /// The display name of the newest installed release older than this program's product,
+        /// or "" when there is none.
         /// </summary>
         public static string DefaultACAD()
         {
-            throw new NotImplementedException();
+            string productRegKey = MigUtil.GetVerifiedRootKeyFromIni();
+            if (productRegKey == null)
+            {
+                return string.Empty;
+            }
+            var installed = new Migrator().GetInstalledAppList(productRegKey);
+            return installed.Count == 0 ? string.Empty : installed[0].ToString();
         }
     }
 }

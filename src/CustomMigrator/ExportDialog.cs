@@ -1,17 +1,22 @@
-using System;
 using System.Windows.Forms;
 using Autodesk.AutoCAD.ImportExportSettings;
+using Autodesk.AutoCAD.ValraTro;
 
 namespace Autodesk.AutoCAD.CustomMigrator
 {
     /// <summary>
-    /// Asks whether the export includes networked files.
+    /// Introduces the export and asks whether it includes files on network drives.
     /// </summary>
     public class ExportDialog : Form
     {
+        private readonly Label m_message;
+        private readonly CheckBox m_includeNetworkedFiles;
+
         internal ExportDialog(ImportExportSettingsStartupEnvironment startupEnv)
         {
-            throw new NotImplementedException();
+            m_includeNetworkedFiles = new CheckBox { Text = "Include files on network drives" };
+            m_message = DialogLayout.Build(this, "Export", "Cancel", m_includeNetworkedFiles);
+            Text = LocalResources.GetString("EXPORT_TITLE") + " - " + startupEnv.ProductName;
         }
 
         /// <summary>
@@ -19,12 +24,12 @@ namespace Autodesk.AutoCAD.CustomMigrator
         /// </summary>
         public Control BodyMessage
         {
-            get { throw new NotImplementedException(); }
+            get { return m_message; }
         }
 
         public bool IncludeNetworkedFiles
         {
-            get { throw new NotImplementedException(); }
+            get { return m_includeNetworkedFiles.Checked; }
         }
     }
 }

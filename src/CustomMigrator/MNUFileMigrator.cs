@@ -1,9 +1,15 @@
 using System;
+using System.IO;
+using Autodesk.AutoCAD.Customization;
+using Autodesk.AutoCAD.MNUParser;
+using Autodesk.AutoCAD.ValraTro;
+using Microsoft.Win32;
 
 namespace Autodesk.AutoCAD.CustomMigrator
 {
     /// <summary>
-    /// Converts a legacy menu (.mnu/.mns) file of the source release into a customization file.
+    /// Converts a legacy menu (.mnu/.mns) file of the source release into a customization file
+    /// in the target release's roaming support folder.
     /// </summary>
     public class MNUFileMigrator
     {
@@ -12,9 +18,16 @@ namespace Autodesk.AutoCAD.CustomMigrator
         /// </summary>
         public static IFileLog _logger;
 
+        private readonly IFileLog m_logger;
+
+        /// <summary>
+        /// Finds the legacy menu of the name: the .mns (which holds the user's changes) before
+        /// the .mnu; a name without folder is looked for in the source release's support folder.
+        /// </summary>
         public MNUFileMigrator(string menuFile, IFileLog logger)
         {
-            throw new NotImplementedException();
+            m_logger = logger ?? _logger;
+            OriginalSource = FindMenuSource(menuFile);
         }
 
         /// <summary>
@@ -28,14 +41,169 @@ namespace Autodesk.AutoCAD.CustomMigrator
         public string TargetCUIPath { get; private set; }
 
         /// <summary>
-        /// True when the converted file is loaded by the main customization file.
+        /// True when the converted file holds menus and is to be loaded: as a partial file of the
+        /// target's main customization file, or as the main file itself.
         /// </summary>
         public bool LoadTarget { get; private set; }
 
+        /// <summary>
+        /// Converts the menu. The file is named after the menu, with "_mnu" added when that name
+        /// is the one of the target's main customization file. A main menu is then added as a
+        /// partial file to the target profile's main customization file, or becomes the main file
+        /// when the target has none.
+        /// </summary>
         /// <param name="isMainMenu">True for the main menu, false for a partial one.</param>
         public void ConvertToCUIx(ProfileMigrator profileMigrator, string productRegKey, bool isMainMenu)
         {
-            throw new NotImplementedException();
+            // Support file names are built from the lower-case product id (as for acad.lin).
+            string productId = (profileMigrator != null && profileMigrator.DestProdInfo != null
+                ? profileMigrator.DestProdInfo.m_productId : "acad").ToLowerInvariant();
+            string targetProfile = ReleaseToReleaseMigrator.CurrentTargetProfilePath;
+            string mainCuiFile = null;
+            using (RegistryKey genConfig = OpenTargetGeneralConfiguration(targetProfile, false))
+            {
+                mainCuiFile = MigUtil.GetSafeRegString(genConfig, "MenuFile");
+            }
+            if (string.IsNullOrEmpty(mainCuiFile) || !File.Exists(mainCuiFile))
+            {
+                mainCuiFile = Migrator.FindFirstDefaultSupportFile(true, productId + CustomizationSection.EXTENSION_OPC, productRegKey);
+            }
+
+            string name = Path.GetFileNameWithoutExtension(OriginalSource);
+            string supportDir = Path.Combine(productRegKey.GetRoamableRootFolder(), "Support");
+            TargetCUIPath = Path.Combine(supportDir, name + CustomizationSection.EXTENSION_OPC);
+            string mainName = mainCuiFile != null ? Path.GetFileName(mainCuiFile) : productId + CustomizationSection.EXTENSION_OPC;
+            if (string.Equals(Path.GetFileName(TargetCUIPath), mainName, StringComparison.OrdinalIgnoreCase))
+            {
+                TargetCUIPath = Path.Combine(supportDir, name + "_mnu" + CustomizationSection.EXTENSION_OPC);
+            }
+
+            // The program initializes the parser for the whole run; one not yet initialized is
+            // initialized for this conversion only.
+            MenuFile menu;
+            bool initialize = !Parser.IsInitialized;
+            if (initialize)
+            {
+                Parser.Initialize();
+            }
+            try
+            {
+                menu = MenuFile.Read(OriginalSource);
+                menu.SaveAsCustomizationFile(TargetCUIPath);
+            }
+            finally
+            {
+                if (initialize)
+                {
+                    Parser.Terminate();
+                }
+            }
+            LoadTarget = !menu.IsEmpty;
+
+            string logMessage = string.Format("Converted the menu file {0} to {1} ({2} menus, {3} toolbars).",
+                OriginalSource, TargetCUIPath, menu.PopMenuCount, menu.ToolbarCount);
+            m_logger.Log2File(logMessage);
+            m_logger.LogXMLElement(LogOperation.Information, LogCategory.Change, logMessage);
+            string profile = ProfileName(targetProfile);
+            if (profile != null)
+            {
+                SummaryReportLogUtil.LogData.AddProfileXMLElement(profile, SummaryReportLogSection.CuiProfileFiles, LogOperation.Migrate, SummaryReportLogCategory.NewConvertedFile, logMessage);
+            }
+
+            if (!isMainMenu || !LoadTarget)
+            {
+                return;
+            }
+            if (mainCuiFile != null && File.Exists(mainCuiFile))
+            {
+                var mainSection = new CustomizationSection(mainCuiFile);
+                bool listed = false;
+                foreach (string partial in mainSection.PartialCuiFiles)
+                {
+                    listed |= string.Equals(Path.GetFileName(partial), Path.GetFileName(TargetCUIPath), StringComparison.OrdinalIgnoreCase);
+                }
+                if (!listed)
+                {
+                    mainSection.PartialCuiFiles.Add(TargetCUIPath);
+                    mainSection.Save();
+                }
+                SetMenuFile(targetProfile, mainCuiFile, profile);
+            }
+            else
+            {
+                SetMenuFile(targetProfile, TargetCUIPath, profile);
+            }
+        }
+
+        /// <summary>
+        /// Points the target profile's main menu at the file.
+        /// </summary>
+        private void SetMenuFile(string targetProfile, string menuFile, string profile)
+        {
+            using (RegistryKey genConfig = OpenTargetGeneralConfiguration(targetProfile, true))
+            {
+                if (genConfig == null)
+                {
+                    return;
+                }
+                genConfig.SetValue("MenuFile", menuFile);
+            }
+            string logMessage = string.Format(LocalResources.GetString("LOG_MENU_FILE_CHANGE"), menuFile);
+            m_logger.LogXMLElement(LogOperation.Information, LogCategory.Change, logMessage);
+            if (profile != null)
+            {
+                SummaryReportLogUtil.LogData.AddProfileXMLElement(profile, SummaryReportLogSection.CuiProfileFiles, LogOperation.Warning, SummaryReportLogCategory.CuiFileForMenu, menuFile);
+            }
+        }
+
+        private static RegistryKey OpenTargetGeneralConfiguration(string targetProfile, bool writable)
+        {
+            if (string.IsNullOrEmpty(targetProfile))
+            {
+                return null;
+            }
+            return Registry.CurrentUser.OpenSubKey(targetProfile.StripWOWFromCURegKey() + "\\General Configuration", writable);
+        }
+
+        /// <summary>
+        /// The profile name at the end of a "...\Profiles\&lt;name&gt;" key, or null.
+        /// </summary>
+        private static string ProfileName(string profileKey)
+        {
+            const string marker = "\\Profiles\\";
+            int index = profileKey == null ? -1 : profileKey.LastIndexOf(marker, StringComparison.OrdinalIgnoreCase);
+            return index < 0 ? null : profileKey.Substring(index + marker.Length);
+        }
+
+        private static string FindMenuSource(string menuFile)
+        {
+            if (string.IsNullOrEmpty(menuFile))
+            {
+                return null;
+            }
+            string basePath = menuFile;
+            string extension = Path.GetExtension(menuFile).ToLowerInvariant();
+            if (extension == ".mnu" || extension == ".mns" || extension == ".mnc" || extension == ".cui")
+            {
+                basePath = Path.ChangeExtension(menuFile, null);
+            }
+            if (!Path.IsPathRooted(basePath))
+            {
+                ReleaseToReleaseMigrator migrator = ReleaseToReleaseMigrator._theR2RMigrator;
+                if (migrator == null || migrator.Migrator.SourceProdInfo == null)
+                {
+                    return null;
+                }
+                basePath = migrator.Migrator.SourceProdInfo.m_regRootKey.GetRoamableRootFolder() + "Support\\" + basePath;
+            }
+            foreach (string candidate in new[] { basePath + ".mns", basePath + ".mnu" })
+            {
+                if (File.Exists(candidate))
+                {
+                    return candidate;
+                }
+            }
+            return null;
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Diagnostics;
 using System.IO;
@@ -150,19 +151,19 @@ namespace Autodesk.AutoCAD.CustomMigrator
         }
 
         /// <summary>
-        /// The install folder of the product, with a trailing separator.
+        /// The install folder of the product, with a trailing separator; null when unknown.
         /// </summary>
         public static string GetAppInstallDir(string productRegKey)
         {
-            throw new NotImplementedException();
+            return AsFolder(GetMachineString(productRegKey, "AcadLocation"));
         }
 
         /// <summary>
-        /// The local user folder of the product, with a trailing separator.
+        /// The local user folder of the product, with a trailing separator; null when unknown.
         /// </summary>
         public static string GetLocalRootFolder(this string productRegKey)
         {
-            throw new NotImplementedException();
+            return AsFolder(GetUserString(productRegKey, "LocalRootFolder"));
         }
 
         /// <summary>
@@ -170,23 +171,31 @@ namespace Autodesk.AutoCAD.CustomMigrator
         /// </summary>
         public static string GetRoamableRootFolder(this string productRegKey)
         {
-            throw new NotImplementedException();
+            return AsFolder(GetUserString(productRegKey, "RoamableRootFolder"));
         }
 
         /// <summary>
-        /// The all-users folder of the product, with a trailing separator.
+        /// The all-users folder of the product, with a trailing separator; null when unknown.
         /// </summary>
         public static string GetAllUsersFolder(string productRegKey)
         {
-            throw new NotImplementedException();
+            return AsFolder(GetMachineString(productRegKey, "AllUsersFolder"));
         }
 
         /// <summary>
-        /// The language folder of this program's product.
+        /// The language sub-folder beside this program that holds its language files (the
+        /// stylesheet of the logs): the product's language folder when this program ships one,
+        /// else en-US.
         /// </summary>
         public static string GetProductLanguageFolder()
         {
-            throw new NotImplementedException();
+            string language = GetProductLanguageFolder(GetVerifiedRootKeyFromIni());
+            string programFolder = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
+            if (!string.IsNullOrEmpty(language) && Directory.Exists(Path.Combine(programFolder, language)))
+            {
+                return language;
+            }
+            return DefaultLanguageFolder;
         }
 
         /// <summary>
@@ -194,23 +203,103 @@ namespace Autodesk.AutoCAD.CustomMigrator
         /// </summary>
         public static string GetProductLanguageFolder(string productRegKey)
         {
-            throw new NotImplementedException();
+            return GetMachineString(productRegKey, "LanguageFolder");
         }
 
         /// <summary>
-        /// The display name of the product.
+        /// The display name of the product; empty when unknown.
         /// </summary>
         public static string GetProductName(string productRegKey)
         {
-            throw new NotImplementedException();
+            return GetMachineString(productRegKey, "ProductName") ?? string.Empty;
         }
 
         /// <summary>
-        /// The registry root key of the product named by the identity file.
+        /// The registry root key of the product named by the identity file, or null when the
+        /// identity names none or the product is not installed (no such key on the machine).
+        /// When the key is one of the installed releases it is spelled as their list spells it
+        /// (the registry may list names in another case), so it compares equal to its entry there.
         /// </summary>
         public static string GetVerifiedRootKeyFromIni()
         {
-            throw new NotImplementedException();
+            string rootKey = IdentityIniParser.RegistryRootKey;
+            if (string.IsNullOrEmpty(rootKey))
+            {
+                return null;
+            }
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(rootKey))
+            {
+                if (key == null)
+                {
+                    return null;
+                }
+            }
+
+            // A release key is <product key>\<version>\<product id>.
+            string[] parts = rootKey.Split('\\');
+            if (parts.Length > 2)
+            {
+                var installed = new List<ProductInfo>();
+                MigratorEx.EnumAllProducts(installed, string.Join("\\", parts, 0, parts.Length - 2));
+                ProductInfo same = installed.FirstOrDefault(
+                    p => string.Equals(p.m_regRootKey, rootKey, StringComparison.OrdinalIgnoreCase));
+                if (same != null)
+                {
+                    return same.m_regRootKey;
+                }
+            }
+            return rootKey;
+        }
+
+        /// <summary>
+        /// The language folder used when the product's is unknown.
+        /// </summary>
+        private const string DefaultLanguageFolder = "en-US";
+
+        /// <summary>
+        /// A value of the product's key on the machine, or null.
+        /// </summary>
+        private static string GetMachineString(string productRegKey, string valueName)
+        {
+            if (string.IsNullOrEmpty(productRegKey))
+            {
+                return null;
+            }
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(productRegKey))
+            {
+                return GetSafeRegString(key, valueName);
+            }
+        }
+
+        /// <summary>
+        /// A value of the product's key under the current user, or null.
+        /// </summary>
+        private static string GetUserString(string productRegKey, string valueName)
+        {
+            if (string.IsNullOrEmpty(productRegKey))
+            {
+                return null;
+            }
+            using (RegistryKey key = Registry.CurrentUser.OpenSubKey(productRegKey.StripWOWFromCURegKey()))
+            {
+                return GetSafeRegString(key, valueName);
+            }
+        }
+
+        /// <summary>
+        /// The folder with a trailing separator; null for an empty one.
+        /// </summary>
+        private static string AsFolder(string folder)
+        {
+            if (string.IsNullOrEmpty(folder))
+            {
+                return null;
+            }
+            if (folder.EndsWith("\\", StringComparison.Ordinal) || folder.EndsWith("/", StringComparison.Ordinal))
+            {
+                return folder;
+            }
+            return folder + Path.DirectorySeparatorChar;
         }
     }
 }

@@ -1,6 +1,9 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.ComponentModel;
+using System.IO;
+using System.Linq;
 using System.Reflection;
 using Microsoft.Win32;
 
@@ -17,80 +20,161 @@ namespace Autodesk.AutoCAD.CustomMigrator
         /// </summary>
         public static bool m_bErrors;
 
+        private ProductInfo m_destProductInfo;
+
         /// <summary>
         /// The oldest product version a migration accepts as source.
         /// </summary>
-        public double MinProductVersion
-        {
-            get { throw new NotImplementedException(); }
-            set { throw new NotImplementedException(); }
-        }
+        public double MinProductVersion { get; set; } = 16.0;
 
         /// <summary>
         /// The oldest product version that stores its menus as customization files.
         /// </summary>
-        public double MinCUIVersion
-        {
-            get { throw new NotImplementedException(); }
-            set { throw new NotImplementedException(); }
-        }
+        public double MinCUIVersion { get; set; } = 18.0;
 
+        /// <summary>
+        /// The major release number of the destination (25 for R25.0).
+        /// </summary>
         public int ProductReleaseMajorVersion
         {
-            get { throw new NotImplementedException(); }
+            get { return (int)Math.Floor(destProductInfo().m_dVersion); }
         }
 
+        /// <summary>
+        /// The minor release number of the destination (1 for R25.1).
+        /// </summary>
         public int ProductReleaseMinorVersion
         {
-            get { throw new NotImplementedException(); }
+            get
+            {
+                double version = destProductInfo().m_dVersion;
+                return (int)Math.Round((version - Math.Floor(version)) * 10);
+            }
         }
 
         /// <summary>
-        /// The release the settings are migrated from.
+        /// The release the settings are migrated from; set by the migration when it starts.
         /// </summary>
-        public ProductInfo SourceProdInfo
-        {
-            get { throw new NotImplementedException(); }
-        }
+        public ProductInfo SourceProdInfo { get; set; }
 
         /// <summary>
-        /// The release the settings are migrated to.
+        /// The release the settings are migrated to: the one GetInstalledAppList was asked for,
+        /// else the product named by the identity file.
         /// </summary>
         public ProductInfo destProductInfo()
         {
-            throw new NotImplementedException();
+            if (m_destProductInfo == null)
+            {
+                m_destProductInfo = CreateProductInfo(MigUtil.GetVerifiedRootKeyFromIni());
+            }
+            return m_destProductInfo;
         }
 
         /// <summary>
-        /// The installed releases older than the destination, as ProductInfo items.
+        /// Makes that product the destination and returns the installed releases older than it
+        /// and not older than MinProductVersion, as ProductInfo items, newest first.
         /// </summary>
         public ArrayList GetInstalledAppList(string productRegKey)
         {
-            throw new NotImplementedException();
+            m_destProductInfo = CreateProductInfo(productRegKey);
+            double destVersion = m_destProductInfo.m_dVersion;
+
+            MigratorEx.EnumProducts();
+            var older = new List<ProductInfo>();
+            foreach (ProductInfo product in MigratorEx.InstalledProducts)
+            {
+                if (product.m_dVersion < destVersion && product.m_dVersion >= MinProductVersion)
+                {
+                    older.Add(product);
+                }
+            }
+            // A stable sort: releases of the same version keep the order they were found in.
+            return new ArrayList(older.OrderByDescending(p => p.m_dVersion).ToList());
         }
 
         /// <summary>
-        /// The full path of the first support folder file of that name.
+        /// The product of that registry root key, filled as the installed-release list fills its
+        /// items; only the key and what is known are set when the key names no installed product.
+        /// </summary>
+        internal static ProductInfo CreateProductInfo(string productRegKey)
+        {
+            var product = new ProductInfo();
+            if (string.IsNullOrEmpty(productRegKey))
+            {
+                return product;
+            }
+            MigratorEx.GetProductInfoFromRegistryString(productRegKey, product);
+            product.m_regRootKey = productRegKey;
+            if (string.IsNullOrEmpty(product.m_productName))
+            {
+                product.m_productName = MigUtil.GetProductName(productRegKey);
+            }
+            if (product.m_installDir == null)
+            {
+                product.m_installDir = MigUtil.GetAppInstallDir(productRegKey);
+            }
+
+            string language;
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(productRegKey))
+            {
+                language = MigUtil.GetSafeRegString(key, "Language") ?? MigUtil.GetSafeRegString(key, "LangAbbrev");
+            }
+            product.m_displayName = product.m_productName;
+            if (language != null && !product.m_productName.EndsWith(language, StringComparison.OrdinalIgnoreCase))
+            {
+                product.m_displayName = product.m_productName + " - " + language;
+            }
+            return product;
+        }
+
+        /// <summary>
+        /// The full path of the first file of that name in the release's roaming Support folder,
+        /// then in its install Support folder; null when neither holds it.
         /// </summary>
         public static string FindFirstDefaultSupportFile(bool isAcad, string fileName, string productRegKey)
         {
-            throw new NotImplementedException();
+            if (string.IsNullOrEmpty(fileName))
+            {
+                return null;
+            }
+            foreach (string root in new[] { MigUtil.GetRoamableRootFolder(productRegKey), MigUtil.GetAppInstallDir(productRegKey) })
+            {
+                if (root == null)
+                {
+                    continue;
+                }
+                string path = Path.Combine(Path.Combine(root, "Support"), fileName);
+                if (File.Exists(path))
+                {
+                    return path;
+                }
+            }
+            return null;
         }
 
         /// <summary>
-        /// The support folder holding the file of that name.
+        /// The support folder holding the file of that name (see FindFirstDefaultSupportFile);
+        /// null when none does.
         /// </summary>
         public string FindDefaultSupportFileDir(bool isAcad, string fileName, string productRegKey)
         {
-            throw new NotImplementedException();
+            string path = FindFirstDefaultSupportFile(isAcad, fileName, productRegKey);
+            return path == null ? null : Path.GetDirectoryName(path);
         }
 
         /// <summary>
-        /// The name of the current profile of the product.
+        /// The name of the current profile of the product; empty when unknown.
         /// </summary>
         public string GetDefaultProfile(string productRegKey)
         {
-            throw new NotImplementedException();
+            if (string.IsNullOrEmpty(productRegKey))
+            {
+                return string.Empty;
+            }
+            using (RegistryKey key = Registry.CurrentUser.OpenSubKey(productRegKey.StripWOWFromCURegKey() + @"\Profiles"))
+            {
+                return MigUtil.GetSafeRegString(key, string.Empty) ?? string.Empty;
+            }
         }
 
         /// <summary>
@@ -98,22 +182,61 @@ namespace Autodesk.AutoCAD.CustomMigrator
         /// </summary>
         public static RegistryKey GetProfileGeneralRegKey(string productRegKey, string profileName, bool writable)
         {
-            throw new NotImplementedException();
+            if (string.IsNullOrEmpty(productRegKey) || string.IsNullOrEmpty(profileName))
+            {
+                return null;
+            }
+            return Registry.CurrentUser.OpenSubKey(
+                productRegKey.StripWOWFromCURegKey() + @"\Profiles\" + profileName + @"\General", writable);
         }
 
+        /// <summary>
+        /// Whether a migration into the product has been recorded (HasMigrated under the current
+        /// user's product key).
+        /// </summary>
         public static bool HasMigrated(string productRegKey)
         {
-            throw new NotImplementedException();
+            if (string.IsNullOrEmpty(productRegKey))
+            {
+                return false;
+            }
+            using (RegistryKey key = Registry.CurrentUser.OpenSubKey(productRegKey.StripWOWFromCURegKey()))
+            {
+                return key != null && key.GetValue(HasMigratedValue) != null;
+            }
         }
 
+        /// <summary>
+        /// Records a migration into the migrator's destination: HasMigrated (the state) under the
+        /// current user's product key, and the time in the destination's roaming folder.
+        /// </summary>
         public static void SetHasMigrated(Migrator migrator, int state)
         {
-            throw new NotImplementedException();
+            string productRegKey = migrator.destProductInfo().m_regRootKey;
+            SetUserValue(productRegKey, HasMigratedValue, state);
+            string roamingRoot = MigUtil.GetRoamableRootFolder(productRegKey);
+            if (roamingRoot != null)
+            {
+                MigrationDataIni.SetLastMigrationTime(roamingRoot, DateTime.Now);
+            }
         }
 
+        /// <summary>
+        /// Records under the current user's product key that the migration was suppressed.
+        /// </summary>
         public static void SetMigrationSuppressed(string productRegKey)
         {
-            throw new NotImplementedException();
+            SetUserValue(productRegKey, "MigrationSuppressed", 1);
+        }
+
+        private const string HasMigratedValue = "HasMigrated";
+
+        private static void SetUserValue(string productRegKey, string name, int value)
+        {
+            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(productRegKey.StripWOWFromCURegKey()))
+            {
+                key.SetValue(name, value, RegistryValueKind.DWord);
+            }
         }
 
         /// <summary>

@@ -1,15 +1,38 @@
 using System;
+using System.Collections.Generic;
+using System.Globalization;
+using Autodesk.AutoCAD.AcZipInterface;
 
 namespace Autodesk.AutoCAD.CustomMigrator
 {
     public partial class ProductInfo
     {
         /// <summary>
-        /// Takes over the product facts recorded in the settings package's data file.
+        /// Takes over the product facts and folder variables recorded in the settings package's
+        /// data file, so that this product stands for the release the package was exported from,
+        /// and notes the folder the package's files are extracted to.
         /// </summary>
         public void PostProcessDataFile()
         {
-            throw new NotImplementedException();
+            m_product = dataFile.GetProductFact("Product") ?? m_product;
+            m_version = dataFile.GetProductFact("Version");
+            m_productId = dataFile.GetProductFact("ProductId");
+            m_productTag = dataFile.GetProductFact("ProductTag");
+            m_productTagId = dataFile.GetProductFact("ProductTagId") ?? m_productTagId;
+            m_productName = dataFile.GetProductFact("ProductName") ?? m_productName;
+            m_displayName = dataFile.GetProductFact("DisplayName") ?? m_displayName;
+            m_languageTag = dataFile.GetProductFact("LanguageTag");
+            m_languagefolder = dataFile.GetProductFact("LanguageFolder") ?? m_languagefolder;
+            double version;
+            if (double.TryParse(dataFile.GetProductFact("DVersion"), NumberStyles.Float, CultureInfo.InvariantCulture, out version))
+            {
+                m_dVersion = version;
+            }
+            foreach (KeyValuePair<string, string> variable in dataFile.SourceVariables)
+            {
+                EnvVars.Add(variable.Key, variable.Value, true);
+            }
+            m_zipExtractDir = ZipExtractUtil.ExtractDir;
         }
     }
 }

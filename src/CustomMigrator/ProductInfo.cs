@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using Autodesk.AutoCAD.AcZipInterface;
 using Autodesk.AutoCAD.Customization;
@@ -44,11 +45,25 @@ namespace Autodesk.AutoCAD.CustomMigrator
         public EnvVars EnvVars { get; } = new EnvVars();
 
         /// <summary>
-        /// The release on the scale the customization library compares revisions with.
+        /// The releases whose changes the migration depends on, oldest first, with their
+        /// version numbers: each release check compares with one of them.
+        /// </summary>
+        private static readonly KeyValuePair<string, double>[] s_releases =
+        {
+            new KeyValuePair<string, double>("Rio", 17.2),
+            new KeyValuePair<string, double>("Gator", 18.0),
+            new KeyValuePair<string, double>("Jaws", 18.1),
+            new KeyValuePair<string, double>("RedDeer", 18.2),
+            new KeyValuePair<string, double>("Hammer", 19.0),
+        };
+
+        /// <summary>
+        /// The release on the scale the customization library compares revisions with
+        /// (major * 10 + minor, e.g. R25.0 is 250).
         /// </summary>
         public ReleaseVersion Version
         {
-            get { throw new NotImplementedException(); }
+            get { return (ReleaseVersion)(int)Math.Round(m_dVersion * 10); }
         }
 
         /// <summary>
@@ -56,53 +71,87 @@ namespace Autodesk.AutoCAD.CustomMigrator
         /// </summary>
         public bool isAcad
         {
-            get { throw new NotImplementedException(); }
-        }
-
-        public bool isLT
-        {
-            get { throw new NotImplementedException(); }
-        }
-
-        public bool IsBeforeRio()
-        {
-            throw new NotImplementedException();
-        }
-
-        public bool IsBeforeJaws()
-        {
-            throw new NotImplementedException();
-        }
-
-        public bool IsBeforeGator()
-        {
-            throw new NotImplementedException();
-        }
-
-        public bool IsBeforeRedDeer()
-        {
-            throw new NotImplementedException();
-        }
-
-        public bool IsBeforeHammer()
-        {
-            throw new NotImplementedException();
+            get { return !isLT; }
         }
 
         /// <summary>
-        /// The display name of the release.
+        /// True for the light product (its registry keys lie under "... LT").
+        /// </summary>
+        public bool isLT
+        {
+            get { return m_product != null && m_product.EndsWith(" LT", StringComparison.OrdinalIgnoreCase); }
+        }
+
+        /// <summary>
+        /// Whether this release is older than Rio (see the release list).
+        /// </summary>
+        public bool IsBeforeRio()
+        {
+            return IsBefore("Rio");
+        }
+
+        /// <summary>
+        /// Whether this release is older than Jaws (see the release list).
+        /// </summary>
+        public bool IsBeforeJaws()
+        {
+            return IsBefore("Jaws");
+        }
+
+        /// <summary>
+        /// Whether this release is older than Gator (see the release list).
+        /// </summary>
+        public bool IsBeforeGator()
+        {
+            return IsBefore("Gator");
+        }
+
+        /// <summary>
+        /// Whether this release is older than RedDeer (see the release list).
+        /// </summary>
+        public bool IsBeforeRedDeer()
+        {
+            return IsBefore("RedDeer");
+        }
+
+        /// <summary>
+        /// Whether this release is older than Hammer (see the release list).
+        /// </summary>
+        public bool IsBeforeHammer()
+        {
+            return IsBefore("Hammer");
+        }
+
+        /// <summary>
+        /// The display name of the release (e.g. "Host 2025 - English"), else its product name.
         /// </summary>
         public override string ToString()
         {
-            throw new NotImplementedException();
+            return string.IsNullOrEmpty(m_displayName) ? (m_productName ?? string.Empty) : m_displayName;
+        }
+
+        /// <summary>
+        /// Whether this release is older than the named one of the release list.
+        /// </summary>
+        private bool IsBefore(string release)
+        {
+            foreach (KeyValuePair<string, double> known in s_releases)
+            {
+                if (known.Key == release)
+                {
+                    return m_dVersion < known.Value;
+                }
+            }
+            throw new ArgumentException(release);
         }
     }
 
     /// <summary>
     /// Named folder variables of a release (install, roaming, local folders ...). Paths are
-    /// encoded with one release's variables and expanded with another's.
+    /// encoded with one release's variables as %Name% and expanded with another's. A folder value
+    /// ends with a separator, so "%RoamableRootFolder%Support" names the roaming Support folder.
     /// </summary>
-    public class EnvVars
+    public class EnvVars : IEnumerable<KeyValuePair<string, string>>
     {
         private Dictionary<string, string> m_vars = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
@@ -118,19 +167,90 @@ namespace Autodesk.AutoCAD.CustomMigrator
         }
 
         /// <summary>
-        /// Replaces the folders of this release in the path by their variables.
+        /// Replaces the longest folder of this release that starts the path by its variable;
+        /// a path in none of them is returned as it is. Separators and case are not told apart.
         /// </summary>
         public string Encode(string path)
         {
-            throw new NotImplementedException();
+            if (string.IsNullOrEmpty(path))
+            {
+                return path;
+            }
+            string bestName = null;
+            int bestLength = 0;
+            string normalPath = Normalize(path);
+            foreach (KeyValuePair<string, string> variable in m_vars)
+            {
+                if (string.IsNullOrEmpty(variable.Value))
+                {
+                    continue;
+                }
+                string folder = Normalize(variable.Value);
+                int length = folder.Length;
+                bool matches = normalPath.StartsWith(folder, StringComparison.OrdinalIgnoreCase);
+                if (!matches && folder.EndsWith("/", StringComparison.Ordinal) &&
+                    string.Equals(normalPath, folder.Substring(0, folder.Length - 1), StringComparison.OrdinalIgnoreCase))
+                {
+                    // The folder itself, named without its trailing separator.
+                    matches = true;
+                    length = path.Length;
+                }
+                if (matches && length > bestLength)
+                {
+                    bestName = variable.Key;
+                    bestLength = length;
+                }
+            }
+            if (bestName == null)
+            {
+                return path;
+            }
+            return "%" + bestName + "%" + path.Substring(Math.Min(bestLength, path.Length));
         }
 
         /// <summary>
-        /// Replaces the variables in the path by the folders of this release.
+        /// Replaces the variables in the path by the folders of this release; unknown or empty
+        /// ones stay.
         /// </summary>
         public string Expand(string path)
         {
-            throw new NotImplementedException();
+            if (string.IsNullOrEmpty(path))
+            {
+                return path;
+            }
+            foreach (KeyValuePair<string, string> variable in m_vars)
+            {
+                if (string.IsNullOrEmpty(variable.Value))
+                {
+                    continue;
+                }
+                string token = "%" + variable.Key + "%";
+                int index = path.IndexOf(token, StringComparison.OrdinalIgnoreCase);
+                while (index >= 0)
+                {
+                    path = path.Substring(0, index) + variable.Value + path.Substring(index + token.Length);
+                    index = path.IndexOf(token, index + variable.Value.Length, StringComparison.OrdinalIgnoreCase);
+                }
+            }
+            return path;
+        }
+
+        /// <summary>
+        /// The variables and their folders.
+        /// </summary>
+        public IEnumerator<KeyValuePair<string, string>> GetEnumerator()
+        {
+            return m_vars.GetEnumerator();
+        }
+
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
+        }
+
+        private static string Normalize(string path)
+        {
+            return path.Replace('\\', '/');
         }
     }
 }

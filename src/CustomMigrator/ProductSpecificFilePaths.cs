@@ -1,4 +1,5 @@
-using System;
+using System.IO;
+using System.Reflection;
 
 namespace Autodesk.AutoCAD.CustomMigrator
 {
@@ -13,9 +14,13 @@ namespace Autodesk.AutoCAD.CustomMigrator
 
         public static ProductSpecificFilePaths Instance { get; } = new ProductSpecificFilePaths();
 
+        /// <summary>
+        /// The path of the data file beside the program.
+        /// </summary>
         public string GetProductSpecificFilePath(string fileName)
         {
-            throw new NotImplementedException();
+            string folder = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+            return Path.Combine(folder, fileName);
         }
     }
 }

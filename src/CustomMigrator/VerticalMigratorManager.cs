@@ -1,18 +1,36 @@
 using System;
+using System.Reflection;
+using Microsoft.Win32;
 
 namespace Autodesk.AutoCAD.CustomMigrator
 {
     /// <summary>
-    /// Loads the migrator of a vertical product and calls its entry points by name.
+    /// Loads the migrator of a vertical product and calls its entry points by name. A product is
+    /// vertical when its machine key names the migrator's assembly (VerticalMigratorAssembly, a
+    /// full path) and type (VerticalMigratorType); the type is made with its parameterless
+    /// constructor.
     /// </summary>
     public class VerticalMigratorManager
     {
+        private static VerticalMigratorManager s_manager;
+
+        private readonly object m_migrator;
+
+        private VerticalMigratorManager(object migrator)
+        {
+            m_migrator = migrator;
+        }
+
         /// <summary>
-        /// The manager of this program's product.
+        /// The manager of this program's product (the product named by the identity file).
         /// </summary>
         public static VerticalMigratorManager GetManager()
         {
-            throw new NotImplementedException();
+            if (s_manager == null)
+            {
+                s_manager = new VerticalMigratorManager(LoadMigrator(MigUtil.GetVerifiedRootKeyFromIni()));
+            }
+            return s_manager;
         }
 
         /// <summary>
@@ -20,7 +38,7 @@ namespace Autodesk.AutoCAD.CustomMigrator
         /// </summary>
         public bool IsVerticalMigration
         {
-            get { throw new NotImplementedException(); }
+            get { return m_migrator != null; }
         }
 
         /// <summary>
@@ -28,15 +46,41 @@ namespace Autodesk.AutoCAD.CustomMigrator
         /// </summary>
         public void CallVerticalMigration(string methodName, object[] args)
         {
-            throw new NotImplementedException();
+            object result;
+            CallVerticalMigration(methodName, args, out result);
         }
 
         /// <summary>
-        /// Calls the named entry point and returns whether the call succeeded.
+        /// Calls the public instance method of that name taking as many arguments as given (args
+        /// the callee changes, e.g. by ref, are written back). False, with a null result, when the
+        /// product is not vertical, has no such method or the call throws.
         /// </summary>
         public bool CallVerticalMigration(string methodName, object[] args, out object result)
         {
-            throw new NotImplementedException();
+            result = null;
+            if (m_migrator == null)
+            {
+                return false;
+            }
+            int count = args == null ? 0 : args.Length;
+            foreach (MethodInfo method in m_migrator.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance))
+            {
+                if (method.Name != methodName || method.GetParameters().Length != count)
+                {
+                    continue;
+                }
+                try
+                {
+                    result = method.Invoke(m_migrator, args);
+                    return true;
+                }
+                catch (Exception)
+                {
+                    result = null;
+                    return false;
+                }
+            }
+            return false;
         }
 
         /// <summary>
@@ -44,7 +88,41 @@ namespace Autodesk.AutoCAD.CustomMigrator
         /// </summary>
         public ProfileStorageMigrator GetProfileStorageMigrator(IFileLog logger, string srcRegRootKey, string destRegRootKey, string profileName)
         {
-            throw new NotImplementedException();
+            object migrator;
+            object[] args = { logger, srcRegRootKey, destRegRootKey, profileName };
+            CallVerticalMigration("GetProfileStorageMigrator", args, out migrator);
+            return migrator as ProfileStorageMigrator;
+        }
+
+        /// <summary>
+        /// The vertical migrator the product's machine key names, or null.
+        /// </summary>
+        private static object LoadMigrator(string productRegKey)
+        {
+            if (string.IsNullOrEmpty(productRegKey))
+            {
+                return null;
+            }
+            string assemblyPath;
+            string typeName;
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(productRegKey))
+            {
+                assemblyPath = MigUtil.GetSafeRegString(key, "VerticalMigratorAssembly");
+                typeName = MigUtil.GetSafeRegString(key, "VerticalMigratorType");
+            }
+            if (string.IsNullOrEmpty(assemblyPath) || string.IsNullOrEmpty(typeName))
+            {
+                return null;
+            }
+            try
+            {
+                Type type = Assembly.LoadFrom(assemblyPath).GetType(typeName, true);
+                return Activator.CreateInstance(type);
+            }
+            catch (Exception)
+            {
+                return null;
+            }
         }
     }
 }

@@ -1,28 +1,47 @@
 using System;
+using System.Diagnostics;
 
 namespace Autodesk.AutoCAD.CustomMigrator
 {
     /// <summary>
-    /// Shows the help pages of the program.
+    /// Shows the help pages of the program in the user's browser.
     /// </summary>
     public class WebBasedHelp
     {
+        private static bool s_initialized;
+
+        /// <summary>
+        /// Makes help available for this run.
+        /// </summary>
         public static void InitializeHelp()
         {
-            throw new NotImplementedException();
+            s_initialized = true;
         }
 
         /// <summary>
-        /// Opens the help page with the topic query.
+        /// Opens the help page with the topic query (e.g. "?contextId=..."), as a file URL when
+        /// the page is a local file.
         /// </summary>
         public static void ShowHelp(string helpFilePath, string topicQuery)
         {
-            throw new NotImplementedException();
+            if (!s_initialized || string.IsNullOrEmpty(helpFilePath))
+            {
+                return;
+            }
+            Uri page;
+            if (!Uri.TryCreate(helpFilePath, UriKind.Absolute, out page))
+            {
+                return;
+            }
+            Process.Start(page.AbsoluteUri + (topicQuery ?? string.Empty));
         }
 
+        /// <summary>
+        /// Ends help for this run; later requests open nothing.
+        /// </summary>
         public static void ShutDownHelp()
         {
-            throw new NotImplementedException();
+            s_initialized = false;
         }
     }
 }

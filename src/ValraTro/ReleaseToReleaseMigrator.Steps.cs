@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Specialized;
 using Autodesk.AutoCAD.CustomMigrator;
 
 namespace Autodesk.AutoCAD.ValraTro
@@ -9,19 +10,163 @@ namespace Autodesk.AutoCAD.ValraTro
     public partial class ReleaseToReleaseMigrator
     {
         /// <summary>
-        /// Migrates the selected settings from the source release; returns whether it ran.
+        /// Migrates the selected settings from the source release: opens the log and the summary
+        /// report, prepares both releases' folder variables, narrows the choices to what the
+        /// source supports and runs every selected step. A failing step is logged and the next
+        /// one runs. Returns whether the migration ran.
         /// </summary>
         internal bool doMigrate(ProductInfo source, bool anyChecked)
         {
-            throw new NotImplementedException();
+            bRun = false;
+            if (source == null || !anyChecked)
+            {
+                return false;
+            }
+
+            FromProduct = source;
+            Migrator.SourceProdInfo = source;
+            ProductInfo dest = Migrator.destProductInfo();
+
+            if (!Logger.LogXMLInitialize())
+            {
+                return false;
+            }
+            SummaryReportXMLLogger.LogXMLInitialize();
+            LogGeneralInformation(source, dest);
+            LogSummaryReport_GeneralInformation(SummaryReportLogUtil.LogData, source, dest);
+
+            InitProfileEnvs(source);
+            InitProfileEnvs(dest);
+            updateMigrationCheck(source);
+
+            DAPModule.AcadSourceVersion = source.m_productName.Split('-')[0].Trim();
+            DAPModule.CheckAcadTargetVersion(dest);
+            DAPModule.ExecutedMigration = true;
+
+            // MigrateProfiles also runs the menu, tool palette and profile storage steps of
+            // each profile, as their own flags say.
+            RunStep(UserProfilesCheck, MigrateProfiles);
+            RunStep(AcadLineFilesCheck, MigrateLineFiles);
+            RunStep(UserLineFilesCheck, MigrateUserLineFiles);
+            RunStep(AcadHatchFilesCheck, MigrateHatchFiles);
+            RunStep(UserHatchFilesCheck, MigrateUserHatchFiles);
+            RunStep(AcadPgpFilesCheck, MigratePGPFiles);
+            RunStep(AcadMyMatLibCheck, MigrateMyFavMaterialLibrary);
+            RunStep(TemplatesCheck, MigrateTemplateFiles);
+            RunStep(ShapeFilesCheck, MigrateShapeFiles);
+            RunStep(PlotFilesCheck, MigratePlotFiles);
+
+            // The summary report is written here, so a silent run has it too; the later call
+            // of the window path finds it finalized and adds nothing.
+            ConvertSummaryReportToXML();
+            bRun = true;
+            return true;
         }
 
         /// <summary>
-        /// Migrates the plotter configuration (PC3) files.
+        /// Migrates the plotter configuration (PC3) files of the plotters folder.
         /// </summary>
         internal void MigratePrinterConfigFiles(MigrationProfileUtil profileUtil)
         {
-            throw new NotImplementedException();
+            var srcProdInfo = Migrator.SourceProdInfo;
+            var destProdInfo = Migrator.destProductInfo();
+
+            // As for the PMP files: the mapping file's default path expanded with each
+            // release's variables, else the Plotters folder of the roamable root.
+            string key = profileUtil.GetDefaultPath("General\\PrinterConfigDir");
+            string src = srcProdInfo.EnvVars.Expand(key);
+            string dest = destProdInfo.EnvVars.Expand(key);
+            if (String.IsNullOrEmpty(src))
+            {
+                src = srcProdInfo.m_regRootKey.GetRoamableRootFolder() + "Plotters";
+            }
+            if (String.IsNullOrEmpty(dest))
+            {
+                dest = destProdInfo.m_regRootKey.GetRoamableRootFolder() + "Plotters";
+            }
+
+            var printerConfigFiles = new StringCollection();
+            string[] files = CreateFileList(srcProdInfo, src, "pc3");
+            if (files != null)
+            {
+                printerConfigFiles.AddRange(files);
+            }
+
+            string logMessage;
+            int count = 0;
+            foreach (var sourceFile in printerConfigFiles)
+            {
+                try
+                {
+                    string targetFile = destProdInfo.EnvVars.Expand(srcProdInfo.EnvVars.Encode(sourceFile));
+                    CachedFileCopier.Copy(sourceFile, targetFile, true);
+                    ++count;
+
+                    logMessage = String.Format(LocalResources.GetString("COPY_SUMMARY"), sourceFile, targetFile);
+                    Logger.Log2File(logMessage);
+                    Logger.LogXMLElement(LogOperation.Information, LogCategory.Copy, logMessage);
+                }
+                catch (Exception exc)
+                {
+                    logMessage = String.Format(LocalResources.GetString("ERROR_FILE_IO"), exc.Message);
+                    Logger.Log2File(logMessage);
+                    Logger.LogXMLElement(LogOperation.Information, LogCategory.Error, logMessage);
+                    Migrator.m_bErrors = true;
+                    SummaryReportLogUtil.LogData.AddPlotFilesXMLElement(SummaryReportLogSection.CommonDataFiles, LogOperation.Migrate, SummaryReportLogCategory.Error, logMessage);
+                }
+            }
+
+            logMessage = String.Format("Plotter configuration files copied: {0}", count);
+            SummaryReportLogUtil.LogData.AddPlotFilesXMLElement(SummaryReportLogSection.PlotFiles, LogOperation.Migrate, SummaryReportLogCategory.NewConvertedFile, logMessage);
+            SummaryReportLogUtil.LogData.AddPlotFilesXMLElement(SummaryReportLogSection.PlotFiles, LogOperation.Migrate, SummaryReportLogCategory.SourceFile, src);
+            SummaryReportLogUtil.LogData.AddPlotFilesXMLElement(SummaryReportLogSection.PlotFiles, LogOperation.Migrate, SummaryReportLogCategory.TargetFile, dest);
+        }
+
+        /// <summary>
+        /// Runs one selected step; an exception it lets through is logged, reported in the
+        /// summary and marks the run as having errors, and the migration goes on.
+        /// </summary>
+        private void RunStep(bool selected, Action step)
+        {
+            if (!selected)
+            {
+                return;
+            }
+            try
+            {
+                step();
+            }
+            catch (Exception exc)
+            {
+                string logMessage = String.Format(LocalResources.GetString("ERROR_UNKNOWN"), exc.Message);
+                Logger.Log2File(logMessage + Environment.NewLine + exc);
+                Logger.LogXMLElement(LogOperation.Warning, LogCategory.Error, logMessage);
+                SummaryReportLogUtil.LogData.AddGeneralXMLElement(SummaryReportLogSection.CommonDataFiles, LogOperation.Migrate, SummaryReportLogCategory.Error, logMessage);
+                Migrator.m_bErrors = true;
+            }
+        }
+
+        /// <summary>
+        /// Writes the head of the migration log: the releases, the tool version and the time.
+        /// </summary>
+        private void LogGeneralInformation(ProductInfo source, ProductInfo dest)
+        {
+            Logger.Log2File(LocalResources.GetString("LOG_LINE"));
+            string[] lines =
+            {
+                String.Format("Source: {0} ({1})", source.m_productName, source.m_regRootKey),
+                String.Format("Target: {0} ({1})", dest.m_productName, dest.m_regRootKey),
+                String.Format("Tool version: {0}", MigUtil.GetExecutingAssemblyFileVersion()),
+                String.Format("Started: {0}", DateTime.Now),
+                String.Format(LocalResources.GetString("LOG_HEADER3"), dest.m_productName),
+            };
+            Logger.LogXMLStartSection(LogSection.Product);
+            foreach (string line in lines)
+            {
+                Logger.Log2File(line);
+                Logger.LogXMLElement(LogOperation.Information, LogCategory.Information, line);
+            }
+            Logger.LogXMLEndSection();
         }
     }
 }

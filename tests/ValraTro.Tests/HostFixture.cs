@@ -34,7 +34,12 @@ namespace ValraTro.Tests
         public Release Newer { get; }
 
         /// <summary>Makes the scratch folder and lays out the host installation in it.</summary>
-        public HostFixture()
+        public HostFixture() : this(true)
+        {
+        }
+
+        /// <summary>Makes the scratch folder; lays out the host installation in it when <paramref name="install"/> is set.</summary>
+        public HostFixture(bool install)
         {
             Dir = Path.Combine(Path.GetTempPath(), "valratro-" + Guid.NewGuid().ToString("N"));
             Home = Path.Combine(Dir, "home");
@@ -45,6 +50,8 @@ namespace ValraTro.Tests
             var layout = new HostLayout(Root);
             Older = layout.Older;
             Newer = layout.Newer;
+            if (!install)
+                return;
             var result = Start(Path.Combine(AssemblyDir, "HostInstall.exe"), null, Root);
             if (result.ExitCode != 0)
             {
@@ -160,6 +167,18 @@ namespace ValraTro.Tests
             var doc = element.Document;
             element.Remove();
             File.WriteAllText(ValuesFile(hive, key), doc.Root.ToString());
+        }
+
+        /// <summary>Sets a string value in the scratch registry, making the key when missing.</summary>
+        public void SetValue(RegistryHive hive, string key, string name, string value)
+        {
+            Directory.CreateDirectory(KeyDir(hive, key));
+            string file = ValuesFile(hive, key);
+            var doc = File.Exists(file) ? XDocument.Load(file) : new XDocument(new XElement("values"));
+            doc.Root.Elements("value")
+                .Where(e => string.Equals((string)e.Attribute("name"), name, StringComparison.OrdinalIgnoreCase)).Remove();
+            doc.Root.Add(new XElement("value", new XAttribute("name", name), new XAttribute("type", "string"), value));
+            File.WriteAllText(file, doc.Root.ToString());
         }
 
         /// <summary>Removes a key and its sub-keys from the scratch registry, if there.</summary>

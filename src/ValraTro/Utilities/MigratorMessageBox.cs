@@ -1,4 +1,3 @@
-using System;
 using System.Windows.Forms;
 
 namespace Autodesk.AutoCAD.ValraTro.Utilities
@@ -9,11 +8,12 @@ namespace Autodesk.AutoCAD.ValraTro.Utilities
     public static class MigratorMessageBox
     {
         /// <summary>
-        /// Shows the message box; returns OK when the user goes on.
+        /// Shows the message and the notice with OK and Cancel; returns OK when the user goes on.
         /// </summary>
         public static DialogResult Show(string message, string notice, string title)
         {
-            throw new NotImplementedException();
+            string text = string.IsNullOrEmpty(notice) ? message : message + "\n\n" + notice;
+            return MessageBox.Show(text, title, MessageBoxButtons.OKCancel, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button2);
         }
     }
 }

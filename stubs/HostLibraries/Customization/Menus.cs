@@ -1,6 +1,4 @@
 // Stands in for the host's customization-file library: pop menus and toolbars with their items.
-using System;
-
 namespace Autodesk.AutoCAD.Customization
 {
     /// <summary>
@@ -8,10 +6,23 @@ namespace Autodesk.AutoCAD.Customization
     /// </summary>
     public class PopMenu : CustomizationElement, ICustomizationContainer
     {
+        private readonly CustomizationCollection m_items;
+
+        internal PopMenu()
+        {
+            m_items = new CustomizationCollection(this);
+        }
+
+        /// <summary>The alias other menus and the program use for the menu.</summary>
+        public string Alias
+        {
+            get { return GetProperty("Alias"); }
+        }
+
         /// <summary>The items.</summary>
         public CustomizationCollection ContainerCollection
         {
-            get { throw new NotImplementedException(); }
+            get { return m_items; }
         }
     }
 
@@ -23,6 +34,18 @@ namespace Autodesk.AutoCAD.Customization
     }
 
     /// <summary>
+    /// A pop menu entry that runs a macro.
+    /// </summary>
+    public class PopMenuItem : PopMenuItemBase, IReference
+    {
+        /// <summary>Id of the macro run.</summary>
+        public string MacroID
+        {
+            get { return GetProperty("MacroID"); }
+        }
+    }
+
+    /// <summary>
     /// A pop menu entry that opens another pop menu.
     /// </summary>
     public class PopMenuRef : PopMenuItemBase
@@ -30,7 +53,7 @@ namespace Autodesk.AutoCAD.Customization
         /// <summary>Alias or id of the menu opened.</summary>
         public string MenuReference
         {
-            get { throw new NotImplementedException(); }
+            get { return GetProperty("MenuReference"); }
         }
     }
 
@@ -39,10 +62,23 @@ namespace Autodesk.AutoCAD.Customization
     /// </summary>
     public class Toolbar : CustomizationElement, ICustomizationContainer
     {
+        private readonly CustomizationCollection m_items;
+
+        internal Toolbar()
+        {
+            m_items = new CustomizationCollection(this);
+        }
+
+        /// <summary>The alias flyouts use for the toolbar.</summary>
+        public string Alias
+        {
+            get { return GetProperty("Alias"); }
+        }
+
         /// <summary>The items.</summary>
         public CustomizationCollection ContainerCollection
         {
-            get { throw new NotImplementedException(); }
+            get { return m_items; }
         }
     }
 
@@ -54,14 +90,30 @@ namespace Autodesk.AutoCAD.Customization
     }
 
     /// <summary>
+    /// A toolbar button that runs a macro.
+    /// </summary>
+    public class ToolbarButton : ToolbarItemBase, IReference
+    {
+        /// <summary>Id of the macro run.</summary>
+        public string MacroID
+        {
+            get { return GetProperty("MacroID"); }
+        }
+    }
+
+    /// <summary>
     /// A toolbar entry that shows another toolbar as a flyout.
     /// </summary>
     public class ToolbarFlyout : ToolbarItemBase
     {
-        /// <summary>Alias of the toolbar shown, without its menu group.</summary>
+        /// <summary>Alias of the toolbar shown, without its menu group ("GROUP.Alias" gives "Alias").</summary>
         public string UnqualifiedAlias
         {
-            get { throw new NotImplementedException(); }
+            get
+            {
+                string alias = GetProperty("ToolbarReference") ?? "";
+                return alias.Substring(alias.IndexOf('.') + 1);
+            }
         }
     }
 }

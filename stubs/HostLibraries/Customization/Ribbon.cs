@@ -1,8 +1,9 @@
-// Stands in for the host's customization-file library: ribbon panels, rows, tabs, tab selectors
-// and the ribbon references of workspaces.
-using System;
+// Stands in for the host's customization-file library: ribbon panels, rows, tabs, tab selectors,
+// workspaces and the ribbon references of workspaces.
 using System.Collections;
+using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.Xml.Linq;
 
 namespace Autodesk.AutoCAD.Customization
 {
@@ -12,90 +13,119 @@ namespace Autodesk.AutoCAD.Customization
     public abstract class RibbonItem : CustomizationElement
     {
         /// <summary>
-        /// Copies the item, with its children, for the target parent; with keepReferences true,
-        /// references to other elements keep the ids they have.
+        /// Copies the item, with its children, for the target parent's section (ids the section
+        /// uses are replaced by generated ones); the copy is held by no collection yet. With
+        /// keepReferences true, references to macros and panels keep the ids they have; with
+        /// false, those the target section cannot resolve are cleared.
         /// </summary>
         public RibbonItem MigrateClone(CustomizationElement targetParent, bool keepReferences)
         {
-            throw new NotImplementedException();
+            RibbonItem copy = (RibbonItem)CopyInto(targetParent.CustomizationSection);
+            if (!keepReferences)
+            {
+                List<CustomizationElement> elements = new List<CustomizationElement> { copy };
+                ICustomizationContainer container = copy as ICustomizationContainer;
+                if (container != null)
+                {
+                    elements.AddRange(CustomizationSection.Walk(container.ContainerCollection));
+                }
+                foreach (CustomizationElement element in elements)
+                {
+                    IReference reference = element as IReference;
+                    if (reference != null && reference.MacroID != null && copy.Section.FindMenuMacro(reference.MacroID) == null)
+                    {
+                        element.SetProperty("MacroID", null);
+                    }
+                    RibbonPanelSourceReference panelReference = element as RibbonPanelSourceReference;
+                    if (panelReference != null && copy.Section.getMenuObj(panelReference.PanelId) == null)
+                    {
+                        panelReference.PanelId = null;
+                    }
+                }
+            }
+            return copy;
+        }
+    }
+
+    /// <summary>
+    /// A ribbon element that holds other ribbon items.
+    /// </summary>
+    public abstract class RibbonContainer : RibbonItem, ICustomizationContainer
+    {
+        private readonly RibbonItemCollection m_items;
+
+        internal RibbonContainer()
+        {
+            m_items = new RibbonItemCollection(this);
+        }
+
+        /// <summary>The items held.</summary>
+        public RibbonItemCollection Items
+        {
+            get { return m_items; }
+        }
+
+        /// <summary>The same elements as Items.</summary>
+        public CustomizationCollection ContainerCollection
+        {
+            get { return m_items; }
         }
     }
 
     /// <summary>
     /// A ribbon panel: rows, sub-panels and a panel break.
     /// </summary>
-    public class RibbonPanelSource : RibbonItem, ICustomizationContainer
+    public class RibbonPanelSource : RibbonContainer
     {
-        /// <summary>The rows and breaks of the panel.</summary>
-        public RibbonItemCollection Items
+        internal RibbonPanelSource()
         {
-            get { throw new NotImplementedException(); }
-        }
-
-        /// <summary>The same elements as Items.</summary>
-        public CustomizationCollection ContainerCollection
-        {
-            get { throw new NotImplementedException(); }
         }
     }
 
     /// <summary>
     /// A row of a panel.
     /// </summary>
-    public class RibbonRow : RibbonItem, ICustomizationContainer
+    public class RibbonRow : RibbonContainer
     {
-        /// <summary>Makes an empty row for the parent panel.</summary>
+        internal RibbonRow()
+        {
+        }
+
+        /// <summary>Makes an empty row with a generated id for the parent panel's section.</summary>
         public RibbonRow(RibbonItem parent)
         {
-            throw new NotImplementedException();
-        }
-
-        /// <summary>The items of the row.</summary>
-        public RibbonItemCollection Items
-        {
-            get { throw new NotImplementedException(); }
-        }
-
-        /// <summary>The same elements as Items.</summary>
-        public CustomizationCollection ContainerCollection
-        {
-            get { throw new NotImplementedException(); }
+            m_section = parent.CustomizationSection;
+            m_section.UIDTable.GenerateId(this, "RibbonRow");
         }
     }
 
     /// <summary>
     /// A sub-panel: rows inside a row.
     /// </summary>
-    public class RibbonRowPanel : RibbonItem, ICustomizationContainer
+    public class RibbonRowPanel : RibbonContainer
     {
-        /// <summary>The rows of the sub-panel.</summary>
-        public CustomizationCollection ContainerCollection
+        internal RibbonRowPanel()
         {
-            get { throw new NotImplementedException(); }
         }
     }
 
     /// <summary>
     /// A split button holding other buttons.
     /// </summary>
-    public class RibbonSplitButton : RibbonItem, ICustomizationContainer
+    public class RibbonSplitButton : RibbonContainer
     {
-        /// <summary>The buttons.</summary>
-        public CustomizationCollection ContainerCollection
+        internal RibbonSplitButton()
         {
-            get { throw new NotImplementedException(); }
         }
     }
 
     /// <summary>
     /// A fold panel holding other items.
     /// </summary>
-    public class RibbonFoldPanel : RibbonItem, ICustomizationContainer
+    public class RibbonFoldPanel : RibbonContainer
     {
-        /// <summary>The items.</summary>
-        public CustomizationCollection ContainerCollection
+        internal RibbonFoldPanel()
         {
-            get { throw new NotImplementedException(); }
         }
     }
 
@@ -107,20 +137,24 @@ namespace Autodesk.AutoCAD.Customization
     }
 
     /// <summary>
+    /// A ribbon button that runs a macro.
+    /// </summary>
+    public class RibbonCommandButton : RibbonItem, IReference
+    {
+        /// <summary>Id of the macro run.</summary>
+        public string MacroID
+        {
+            get { return GetProperty("MacroID"); }
+        }
+    }
+
+    /// <summary>
     /// A ribbon tab: references to the panels it shows.
     /// </summary>
-    public class RibbonTabSource : RibbonItem, ICustomizationContainer
+    public class RibbonTabSource : RibbonContainer
     {
-        /// <summary>The panel references.</summary>
-        public RibbonItemCollection Items
+        internal RibbonTabSource()
         {
-            get { throw new NotImplementedException(); }
-        }
-
-        /// <summary>The same elements as Items.</summary>
-        public CustomizationCollection ContainerCollection
-        {
-            get { throw new NotImplementedException(); }
         }
     }
 
@@ -130,7 +164,11 @@ namespace Autodesk.AutoCAD.Customization
     public class RibbonPanelSourceReference : RibbonItem
     {
         /// <summary>Id of the panel.</summary>
-        public string PanelId { get; set; }
+        public string PanelId
+        {
+            get { return GetProperty("PanelId"); }
+            set { SetProperty("PanelId", value); }
+        }
     }
 
     /// <summary>
@@ -138,56 +176,148 @@ namespace Autodesk.AutoCAD.Customization
     /// </summary>
     public class RibbonTabSelector : RibbonItem
     {
-        /// <summary>The ids of the tabs shown.</summary>
+        private StringCollection m_tabs = new StringCollection();
+
+        /// <summary>The ids of the tabs shown; setting copies the given list.</summary>
         public StringCollection RibbonSelectorTabs
         {
-            get { throw new NotImplementedException(); }
-            set { throw new NotImplementedException(); }
+            get { return m_tabs; }
+            set
+            {
+                StringCollection tabs = new StringCollection();
+                foreach (string tab in value)
+                {
+                    tabs.Add(tab);
+                }
+                m_tabs = tabs;
+            }
         }
 
         /// <summary>Enumerates the ids of the tabs shown.</summary>
         public IEnumerable Tabs
         {
-            get { throw new NotImplementedException(); }
+            get { return m_tabs; }
         }
 
         /// <summary>Adds a tab id at the end.</summary>
         public void Append(string tabId)
         {
-            throw new NotImplementedException();
+            m_tabs.Add(tabId);
         }
 
         /// <summary>Removes a tab id.</summary>
         public void Remove(string tabId)
         {
-            throw new NotImplementedException();
+            m_tabs.Remove(tabId);
+        }
+
+        internal override void WriteContent(XElement x)
+        {
+            foreach (string tab in m_tabs)
+            {
+                x.Add(new XElement("Tab", tab));
+            }
+        }
+
+        internal override void ReadContent(XElement x)
+        {
+            m_tabs = new StringCollection();
+            foreach (XElement tab in x.Elements("Tab"))
+            {
+                m_tabs.Add(tab.Value);
+            }
+        }
+    }
+
+    /// <summary>
+    /// A workspace: the arrangement of the user interface, here its ribbon part.
+    /// </summary>
+    public class Workspace : CustomizationElement, ICustomizationContainer
+    {
+        private readonly CustomizationCollection m_items;
+
+        internal Workspace()
+        {
+            m_items = new CustomizationCollection(this);
+        }
+
+        /// <summary>The parts of the workspace.</summary>
+        public CustomizationCollection ContainerCollection
+        {
+            get { return m_items; }
+        }
+
+        /// <summary>The ribbon part, or null when the workspace has none.</summary>
+        public WSRibbonRoot WSRibbonRoot
+        {
+            get
+            {
+                foreach (CustomizationElement element in m_items)
+                {
+                    if (element is WSRibbonRoot)
+                    {
+                        return (WSRibbonRoot)element;
+                    }
+                }
+                return null;
+            }
         }
     }
 
     /// <summary>
     /// The ribbon part of a workspace: the tabs it shows.
     /// </summary>
-    public class WSRibbonRoot : CustomizationElement
+    public class WSRibbonRoot : CustomizationElement, ICustomizationContainer
     {
-        /// <summary>The tab references; null when the workspace has none.</summary>
+        private readonly CustomizationCollection m_items;
+
+        internal WSRibbonRoot()
+        {
+            m_items = new CustomizationCollection(this);
+        }
+
+        /// <summary>The tab references.</summary>
         public IEnumerable WorkspaceTabs
         {
-            get { throw new NotImplementedException(); }
+            get { return m_items; }
+        }
+
+        /// <summary>The same elements as WorkspaceTabs.</summary>
+        public CustomizationCollection ContainerCollection
+        {
+            get { return m_items; }
         }
     }
 
     /// <summary>
     /// A reference from a workspace to a tab.
     /// </summary>
-    public class WSRibbonTabSourceReference : CustomizationElement
+    public class WSRibbonTabSourceReference : CustomizationElement, ICustomizationContainer
     {
+        private readonly CustomizationCollection m_items;
+
+        internal WSRibbonTabSourceReference()
+        {
+            m_items = new CustomizationCollection(this);
+        }
+
         /// <summary>Id of the tab.</summary>
-        public string TabId { get; set; }
+        public string TabId
+        {
+            get { return GetProperty("TabId"); }
+            set { SetProperty("TabId", value); }
+        }
 
         /// <summary>The panel references of the tab in this workspace.</summary>
         public IEnumerable Panels
         {
-            get { throw new NotImplementedException(); }
+            get { return m_items; }
+        }
+
+        /// <summary>The same elements as Panels.</summary>
+        public CustomizationCollection ContainerCollection
+        {
+            get { return m_items; }
         }
     }
 
@@ -197,6 +327,10 @@ namespace Autodesk.AutoCAD.Customization
     public class WSRibbonPanelSourceReference : CustomizationElement
     {
         /// <summary>Id of the panel.</summary>
-        public string PanelId { get; set; }
+        public string PanelId
+        {
+            get { return GetProperty("PanelId"); }
+            set { SetProperty("PanelId", value); }
+        }
     }
 }

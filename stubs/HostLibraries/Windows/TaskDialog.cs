@@ -124,12 +124,9 @@ namespace Autodesk.Windows
                 form.MaximizeBox = false;
                 form.ShowInTaskbar = owner == IntPtr.Zero;
                 form.StartPosition = owner == IntPtr.Zero ? FormStartPosition.CenterScreen : FormStartPosition.CenterParent;
-                form.AutoSize = true;
-                form.AutoSizeMode = AutoSizeMode.GrowAndShrink;
-                form.Padding = new Padding(12);
-
                 FlowLayoutPanel content = new FlowLayoutPanel
                 {
+                    Location = new Point(12, 12),
                     FlowDirection = FlowDirection.TopDown,
                     WrapContents = false,
                     AutoSize = true,
@@ -150,7 +147,8 @@ namespace Autodesk.Windows
                 List<TaskDialogButton> buttons = Buttons.Count > 0 ? Buttons : new List<TaskDialogButton> { new TaskDialogButton(IdOk, "OK") };
                 foreach (TaskDialogButton button in buttons)
                 {
-                    Button control = new Button { Text = button.Text, AutoSize = true };
+                    Button control = new Button { Text = button.Text };
+                    control.Size = new Size(TextRenderer.MeasureText(button.Text, control.Font).Width + 24, 28);
                     int id = button.Id;
                     control.Click += (sender, e) =>
                     {
@@ -170,6 +168,12 @@ namespace Autodesk.Windows
                 }
                 content.Controls.Add(buttonRow);
                 form.Controls.Add(content);
+                // Sized from the content: Mono's auto-sized forms cut off the last row.
+                content.AutoSize = false;
+                content.Size = new Size(content.GetPreferredSize(Size.Empty).Width, 1000);
+                content.PerformLayout();
+                content.Height = buttonRow.Bottom + buttonRow.Margin.Bottom;
+                form.ClientSize = new Size(content.Width + 24, content.Height + 24);
 
                 form.Load += (sender, e) => Callback?.Invoke(new ActiveTaskDialog(form.Handle), new TaskDialogCallbackArgs(TaskDialogNotification.Created), CallbackData);
                 if (owner == IntPtr.Zero)

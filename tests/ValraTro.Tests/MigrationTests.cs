@@ -1,0 +1,158 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using Autodesk.AutoCAD.CustomMigrator;
+using HostInstall;
+using Microsoft.Win32;
+using Xunit;
+
+namespace ValraTro.Tests
+{
+    /// <summary>
+    /// The silent release-to-release migration (/s /from) as the program runs it, and the merge
+    /// rules of its support file steps.
+    /// </summary>
+    public class MigrationTests
+    {
+        static string Support(Release r, string file) => Path.Combine(r.RoamingDir, "Support", file);
+
+        static string Profile(Release r, string profile, string subKey) => r.RegRoot + @"\Profiles\" + profile + @"\" + subKey;
+
+        /// <summary>The summary report of the last run, found below the scratch folder.</summary>
+        static XDocument SummaryReport(HostFixture host)
+        {
+            string file = Directory.GetFiles(host.Dir, "MigrationSummaryReport.xml", SearchOption.AllDirectories).Single();
+            return XDocument.Load(file);
+        }
+
+        [Fact]
+        public void SilentMigrationCarriesProfilesMenusFilesAndReport()
+        {
+            using (var host = new HostFixture())
+            {
+                var run = host.Run("/s", "/from", host.Older.ProductName);
+                Assert.True(run.ExitCode == 0, run.Output);
+
+                // Profiles and their settings arrive; the main menu file is merged and pointed to.
+                Assert.Equal(100, host.ReadValue(RegistryHive.CurrentUser, Profile(host.Newer, HostLayout.SecondProfile, "General"), "CursorSize"));
+                foreach (string profile in new[] { host.Newer.Profile, HostLayout.SecondProfile })
+                {
+                    string menuFile = (string)host.ReadValue(RegistryHive.CurrentUser, Profile(host.Newer, profile, "General Configuration"), "MenuFile");
+                    Assert.StartsWith(host.Newer.RoamingDir, menuFile.Replace('\\', '/'));
+                    Assert.True(File.Exists(menuFile), menuFile);
+                    Assert.NotNull(host.ReadValue(RegistryHive.CurrentUser, Profile(host.Newer, profile, "General Configuration"), "EnterpriseMenuFile"));
+                }
+                // The profile storage files: the source's properties over the shipped file's.
+                string[] storage = Directory.GetFiles(Path.Combine(host.Newer.RoamingDir, "Support", "Profiles"), "Profile.aws", SearchOption.AllDirectories);
+                Assert.Equal(2, storage.Length);
+                Assert.All(storage, f => Assert.Contains("Theme", File.ReadAllText(f)));
+                Assert.Contains(storage, f => File.ReadAllText(f).Contains("\"red\""));
+
+                // The summary report lists the releases, the profiles and the file steps.
+                XDocument report = SummaryReport(host);
+                string text = report.ToString();
+                Assert.Contains(host.Older.ProductName, text);
+                // (the registry may give profile names in lower case)
+                Assert.Contains(report.Descendants("ProfileSection"), s => string.Equals((string)s.Attribute("Name"), HostLayout.SecondProfile, StringComparison.OrdinalIgnoreCase));
+                foreach (string section in new[] { "LineTypeFiles", "HatchPatternFiles", "DefaultAcadPGPFile", "AcadMyFavmatLibFile", "DrawingTmeplateFiles", "ShapeFiles", "PlotFiles" })
+                    Assert.Contains(report.Descendants("Section"), s => (string)s.Attribute("Name") == section);
+                Assert.DoesNotContain(report.Descendants(), e => (string)e.Attribute("Category") == "Error");
+
+                // The file steps: merged defaults, copied user files.
+                string lin = File.ReadAllText(Support(host.Newer, "acad.lin"));
+                Assert.Contains("*" + HostLayout.UserLineType + ",", lin);
+                Assert.Contains("ZZ,", File.ReadAllText(Support(host.Newer, "acad.pgp")));
+                Assert.Contains("*" + HostLayout.UserHatchPattern + ",", File.ReadAllText(Support(host.Newer, "acad.pat")));
+                foreach (string file in new[] { "myline.lin", "myhatch.pat", "myshape.shx", @"Materials/MyFavMatLib.adsklib" })
+                    Assert.True(File.Exists(Support(host.Newer, file)), file);
+                Assert.True(File.Exists(Path.Combine(host.Newer.LocalDir, "Template", "Sheets", "sheet.dwt")));
+                foreach (string file in new[] { "MyPlotter.pc3", "PMP Files/MyPlotter.pmp", "Plot Styles/mine.ctb", "Plot Styles/mine.stb" })
+                    Assert.True(File.Exists(Path.Combine(host.Newer.RoamingDir, "Plotters", file)), file);
+
+                // The marker is set; a second silent run migrates again without doubling anything.
+                Assert.NotNull(host.ReadValue(RegistryHive.CurrentUser, host.Newer.RegRoot, "HasMigrated"));
+                run = host.Run("/s", "/from", host.Older.ProductName);
+                Assert.True(run.ExitCode == 0, run.Output);
+                Assert.Equal(lin, File.ReadAllText(Support(host.Newer, "acad.lin")));
+            }
+        }
+
+        [Fact]
+        public void UnknownSourceFailsAndMigratesNothing()
+        {
+            using (var host = new HostFixture())
+            {
+                var run = host.Run("/s", "/from", "Host 1999");
+                Assert.NotEqual(0, run.ExitCode);
+                Assert.False(host.KeyExists(RegistryHive.CurrentUser, Profile(host.Newer, HostLayout.SecondProfile, "")));
+                Assert.Null(host.ReadValue(RegistryHive.CurrentUser, host.Newer.RegRoot, "HasMigrated"));
+                Assert.DoesNotContain(HostLayout.UserLineType, File.ReadAllText(Support(host.Newer, "acad.lin")));
+            }
+        }
+
+        [Fact]
+        public void MigrationFromPreCuiReleaseConvertsItsMenus()
+        {
+            using (var host = new HostFixture())
+            {
+                Release legacy = new HostLayout(host.Root).PreCui;
+                var run = host.Run("/s", "/from", legacy.ProductName);
+                Assert.True(run.ExitCode == 0, run.Output);
+
+                // The legacy main menu becomes a customization file loaded by the target's main
+                // one, and so does its partial menu.
+                string mainCui = (string)host.ReadValue(RegistryHive.CurrentUser, Profile(host.Newer, host.Newer.Profile, "General Configuration"), "MenuFile");
+                string main = File.ReadAllText(mainCui);
+                Assert.Contains("legacy", main);
+                Assert.Contains("mytools.cuix", main);
+                XDocument converted = XDocument.Load(Directory.GetFiles(Path.Combine(host.Newer.RoamingDir, "Support"), "legacy*.cuix").Single());
+                Assert.Equal(HostLayout.LegacyMenuGroup, (string)converted.Descendants("MenuGroup").Single().Attribute("Name"));
+                Assert.Contains(converted.Descendants("PopMenu"), p => (string)p.Attribute("Alias") == "DRAW");
+                Assert.Contains(converted.Descendants("MenuMacro"), m => (string)m.Attribute("Command") == "^C^C_line");
+
+                // The release has no line type file: that is reported, and the later steps still ran.
+                XDocument report = SummaryReport(host);
+                Assert.Contains(report.Descendants(), e => (string)e.Attribute("Category") == "Error" && e.Value.Contains(".lin"));
+                Assert.Contains(report.Descendants("Section"), s => (string)s.Attribute("Name") == "PlotFiles");
+            }
+        }
+
+        [Fact]
+        public void FileMergeKeepsTargetDefinitionsAndAddsTheUsers()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "valratro-merge-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            try
+            {
+                string Write(string name, string text) { string p = Path.Combine(dir, name); File.WriteAllText(p, text); return p; }
+
+                string source = Write("old.lin", ";; old\n*DASHED,Dashed old\nA,.6,-.3\n*MINE,Mine\nA,.1,-.1\n");
+                string target = Write("new.lin", "*DASHED,Dashed new\nA,.5,-.25\n");
+                var lin = new LINFileMigrator();
+                Assert.Equal(new[] { "MINE" }, lin.MigrateFile(source, target).Cast<string>());
+                Assert.Equal("*DASHED,Dashed new\nA,.5,-.25\n*MINE,Mine\r\nA,.1,-.1\r\n".Replace("\r\n", "\n"), File.ReadAllText(target).Replace("\r\n", "\n"));
+                Assert.Empty(lin.MigrateFile(source, target));
+
+                string pgpSource = Write("old.pgp", "; aliases\nC, *COPY\nZZ, *ZOOM\n");
+                string pgpTarget = Write("new.pgp", "C, *CIRCLE\n");
+                Assert.Equal(new[] { "ZZ" }, new PGPFileMigrator().MigrateFile(pgpSource, pgpTarget).Cast<string>());
+                Assert.Equal("C, *CIRCLE\nZZ, *ZOOM\n", File.ReadAllText(pgpTarget).Replace("\r\n", "\n"));
+
+                var pat = new PATFileMigrator();
+                Assert.Empty(pat.MigrateFile(Path.Combine(dir, "missing.pat"), target));
+                Assert.Contains("missing.pat", pat.LastErrorMessage);
+
+                string copyTarget = Path.Combine(dir, "copy");
+                Directory.CreateDirectory(copyTarget);
+                File.WriteAllText(Path.Combine(copyTarget, "new.lin"), "kept");
+                Assert.Equal(new[] { Path.Combine(copyTarget, "old.lin") }, FileMigrator.CopyFilesToNewDir(dir, copyTarget, "*.lin", false).Cast<string>());
+                Assert.Equal("kept", File.ReadAllText(Path.Combine(copyTarget, "new.lin")));
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+    }
+}
