@@ -24,21 +24,14 @@ namespace Autodesk.AutoCAD.CustomMigrator
         }
 
         /// <summary>
-        /// The folder holding the material libraries of a product.
-        /// </summary>
-        internal static string GetLibraryFolder(string productRegKey)
-        {
-            string roaming = MigUtil.GetRoamableRootFolder(productRegKey);
-            return roaming == null ? null : Path.GetDirectoryName(roaming + MyFavMatLibMigrator.LibraryPath);
-        }
-
-        /// <summary>
         /// Packs the libraries and lists them in the data file; a folder on a network drive only
         /// when includeNetworkedFiles is set.
         /// </summary>
         public void Export(bool includeNetworkedFiles)
         {
-            string folder = GetLibraryFolder(m_product.m_regRootKey);
+            string roaming = MigUtil.GetRoamableRootFolder(m_product.m_regRootKey);
+            string favorite = MyFavMatLibMigrator.LibraryPath.Replace('\\', Path.DirectorySeparatorChar);
+            string folder = roaming == null ? null : Path.GetDirectoryName(Path.Combine(roaming, favorite));
             if (folder == null || !Directory.Exists(folder) || (!includeNetworkedFiles && MigUtil.IsNetworkPath(folder)))
             {
                 return;

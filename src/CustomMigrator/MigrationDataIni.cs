@@ -5,8 +5,9 @@ using System.IO;
 namespace Autodesk.AutoCAD.CustomMigrator
 {
     /// <summary>
-    /// The record a finished migration leaves in the roaming folder: MigrationData.ini, whose
-    /// [Migration] section holds LastMigrationTime in round-trip ("o") format.
+    /// The record a finished migration leaves in the roaming folder's migration folder (which a
+    /// reset keeps): MigrationData.ini, whose [Migration] section holds LastMigrationTime in
+    /// round-trip ("o") format.
     /// </summary>
     public class MigrationDataIni
     {
@@ -22,7 +23,7 @@ namespace Autodesk.AutoCAD.CustomMigrator
             lastMigrationTime = DateTime.MinValue;
             if (string.IsNullOrEmpty(roamingRootFolder))
                 return false;
-            string path = Path.Combine(roamingRootFolder, FileName);
+            string path = Path.Combine(roamingRootFolder, MutexStartupEnvironment.MigrationFolderName, FileName);
             if (!File.Exists(path))
                 return false;
 
@@ -49,8 +50,9 @@ namespace Autodesk.AutoCAD.CustomMigrator
         /// </summary>
         public static void SetLastMigrationTime(string roamingRootFolder, DateTime migrationTime)
         {
-            Directory.CreateDirectory(roamingRootFolder);
-            File.WriteAllText(Path.Combine(roamingRootFolder, FileName),
+            string folder = Path.Combine(roamingRootFolder, MutexStartupEnvironment.MigrationFolderName);
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, FileName),
                 Section + Environment.NewLine
                 + TimeKey + "=" + migrationTime.ToString("o", CultureInfo.InvariantCulture) + Environment.NewLine);
         }

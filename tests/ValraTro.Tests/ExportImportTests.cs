@@ -68,7 +68,7 @@ namespace ValraTro.Tests
 
                 foreach (string zip in new[] { other, broken })
                 {
-                    var (exitCode, output) = host.Run("/i", "/s", "/file", zip);
+                    var (_, output) = host.Run("/i", "/s", "/file", zip);
                     Assert.Null(host.ReadValue(RegistryHive.CurrentUser, General(r), CursorSize));
                     Assert.DoesNotContain("Exception", output);
                 }
