@@ -116,7 +116,7 @@ namespace Autodesk.AutoCAD.ValraTro
                 }
             }
 
-            logMessage = String.Format("Plotter configuration files copied: {0}", count);
+            logMessage = String.Format(LocalResources.GetString("PC3_SUMMARY_WITHOUT_PATH"), count);
             SummaryReportLogUtil.LogData.AddPlotFilesXMLElement(SummaryReportLogSection.PlotFiles, LogOperation.Migrate, SummaryReportLogCategory.NewConvertedFile, logMessage);
             SummaryReportLogUtil.LogData.AddPlotFilesXMLElement(SummaryReportLogSection.PlotFiles, LogOperation.Migrate, SummaryReportLogCategory.SourceFile, src);
             SummaryReportLogUtil.LogData.AddPlotFilesXMLElement(SummaryReportLogSection.PlotFiles, LogOperation.Migrate, SummaryReportLogCategory.TargetFile, dest);
