@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using Autodesk.AutoCAD.ValraTro;
 
 namespace AdMigLib
 {
@@ -22,28 +23,28 @@ namespace AdMigLib
             WindowStartupLocation = WindowStartupLocation.CenterScreen;
 
             StackPanel content = new StackPanel { Margin = new Thickness(12) };
-            content.Children.Add(new Label { Content = "Migrate settings from:" });
+            content.Children.Add(new Label { Content = LocalResources.GetString("UI_SOURCE_LABEL") });
             m_sourceBox.SelectionChanged += (s, e) => ShowSource(m_sourceBox.SelectedIndex);
             content.Children.Add(m_sourceBox);
             content.Children.Add(new GroupBox
             {
-                Header = "Settings to migrate",
+                Header = LocalResources.GetString("UI_CATEGORIES_HEADER"),
                 Margin = new Thickness(0, 12, 0, 12),
                 Content = m_categoryPanel
             });
 
-            Button helpButton = MakeButton("Help");
+            Button helpButton = MakeButton(LocalResources.GetString("BUTTON_HELP"));
             helpButton.HorizontalAlignment = HorizontalAlignment.Left;
             helpButton.Click += (s, e) => HelpAction?.Invoke();
 
-            m_okButton.Content = "OK";
+            m_okButton.Content = LocalResources.GetString("BUTTON_OK");
             m_okButton.IsDefault = true;
             m_okButton.IsEnabled = false;
             m_okButton.Width = 80;
             m_okButton.Margin = new Thickness(6, 0, 0, 0);
             m_okButton.Click += (s, e) => DialogResult = true;
 
-            Button cancelButton = MakeButton("Cancel");
+            Button cancelButton = MakeButton(LocalResources.GetString("BUTTON_CANCEL"));
             cancelButton.IsCancel = true;
             cancelButton.Click += (s, e) => DialogResult = false;
 

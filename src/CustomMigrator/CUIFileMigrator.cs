@@ -144,11 +144,12 @@ namespace Autodesk.AutoCAD.CustomMigrator
 
         /// <summary>
         /// Points the partial-file references of the main file's target at the migrated partials
-        /// and removes those that resolve to no file.
+        /// and removes those that resolve to no file; a main file kept in place is left as it is.
         /// </summary>
         public static void RemoveUnresolvedReferences(CUIFileMigrator mainFile, IList<CUIFileMigrator> partials)
         {
-            if (mainFile == null || mainFile.TargetFile == null || !File.Exists(mainFile.TargetFile))
+            if (mainFile == null || mainFile.TargetFile == null || !File.Exists(mainFile.TargetFile)
+                || SamePath(mainFile.TargetFile, mainFile.SourceFile))
             {
                 return;
             }

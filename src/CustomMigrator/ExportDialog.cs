@@ -14,8 +14,8 @@ namespace Autodesk.AutoCAD.CustomMigrator
 
         internal ExportDialog(ImportExportSettingsStartupEnvironment startupEnv)
         {
-            m_includeNetworkedFiles = new CheckBox { Text = "Include files on network drives" };
-            m_message = DialogLayout.Build(this, "Export", "Cancel", m_includeNetworkedFiles);
+            m_includeNetworkedFiles = new CheckBox { Text = LocalResources.GetString("EXPORT_INCLUDE_NETWORK_FILES") };
+            m_message = DialogLayout.Build(this, LocalResources.GetString("BUTTON_EXPORT"), LocalResources.GetString("BUTTON_CANCEL"), m_includeNetworkedFiles);
             Text = LocalResources.GetString("EXPORT_TITLE") + " - " + startupEnv.ProductName;
         }
 

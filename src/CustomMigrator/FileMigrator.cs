@@ -4,6 +4,7 @@ using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
 using System.Text;
+using Autodesk.AutoCAD.ValraTro;
 
 namespace Autodesk.AutoCAD.CustomMigrator
 {
@@ -30,13 +31,13 @@ namespace Autodesk.AutoCAD.CustomMigrator
 
             if (string.IsNullOrEmpty(sourceFile) || !File.Exists(sourceFile))
             {
-                LastErrorMessage = string.Format("The source file {0} was not found.",
+                LastErrorMessage = string.Format(LocalResources.GetString("ERROR_SOURCE_FILE_NOT_FOUND"),
                     string.IsNullOrEmpty(sourceFile) ? Path.GetFileName(targetFile) : sourceFile);
                 return migrated;
             }
             if (string.IsNullOrEmpty(targetFile))
             {
-                LastErrorMessage = string.Format("No target file was found for {0}.", sourceFile);
+                LastErrorMessage = string.Format(LocalResources.GetString("ERROR_NO_TARGET_FILE"), sourceFile);
                 return migrated;
             }
 
@@ -77,7 +78,7 @@ namespace Autodesk.AutoCAD.CustomMigrator
             }
             catch (Exception e)
             {
-                LastErrorMessage = string.Format("{0} could not be merged into {1}: {2}", sourceFile, targetFile, e.Message);
+                LastErrorMessage = string.Format(LocalResources.GetString("ERROR_FILE_MERGE"), sourceFile, targetFile, e.Message);
                 migrated.Clear();
             }
 

@@ -25,8 +25,8 @@ namespace Autodesk.AutoCAD.CustomMigrator
         public ImportDialog()
         {
             m_logText = new Label { Height = 24 };
-            m_message = DialogLayout.Build(this, "Close", null, m_logText);
-            Button viewLog = new Button { Text = "View Log", DialogResult = DialogResult.Yes, Size = new Size(90, 26) };
+            m_message = DialogLayout.Build(this, LocalResources.GetString("BUTTON_CLOSE"), null, m_logText);
+            Button viewLog = new Button { Text = LocalResources.GetString("BUTTON_VIEW_LOG"), DialogResult = DialogResult.Yes, Size = new Size(90, 26) };
             viewLog.Location = new Point(12, ClientSize.Height - 38);
             Controls.Add(viewLog);
             Text = LocalResources.GetString("IMPORT_TITLE");
@@ -34,7 +34,7 @@ namespace Autodesk.AutoCAD.CustomMigrator
 
         protected override void OnLoad(EventArgs e)
         {
-            m_message.Text = successMsg ?? "The settings were imported.";
+            m_message.Text = successMsg ?? LocalResources.GetString("IMPORT_SUCCESS");
             m_logText.Text = labelLogText ?? string.Empty;
             base.OnLoad(e);
         }

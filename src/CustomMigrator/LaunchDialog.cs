@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
+using Autodesk.AutoCAD.ValraTro;
 
 namespace Autodesk.AutoCAD.CustomMigrator
 {
@@ -20,7 +21,7 @@ namespace Autodesk.AutoCAD.CustomMigrator
 
         public LaunchDialog()
         {
-            m_message = DialogLayout.Build(this, "Start", "Cancel");
+            m_message = DialogLayout.Build(this, LocalResources.GetString("BUTTON_START"), LocalResources.GetString("BUTTON_CANCEL"));
         }
 
         protected override void OnLoad(EventArgs e)

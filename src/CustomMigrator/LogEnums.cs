@@ -151,6 +151,8 @@ namespace Autodesk.AutoCAD.CustomMigrator
         PMPFiles,
         [Description("Plot style files")]
         PlotStyleFiles,
+        [Description("Plotter configuration files")]
+        PlotterConfigFiles,
     }
 
     /// <summary>

@@ -14,7 +14,7 @@ namespace Autodesk.AutoCAD.CustomMigrator
     public class MNUFileMigrator
     {
         /// <summary>
-        /// The log every menu file migrator writes to.
+        /// The log a menu file migrator writes to when it is given none.
         /// </summary>
         public static IFileLog _logger;
 
@@ -22,7 +22,7 @@ namespace Autodesk.AutoCAD.CustomMigrator
 
         /// <summary>
         /// Finds the legacy menu of the name: the .mns (which holds the user's changes) before
-        /// the .mnu; a name without folder is looked for in the source release's support folder.
+        /// the .mnu; a name without folder is looked for in the source release's support folders.
         /// </summary>
         public MNUFileMigrator(string menuFile, IFileLog logger)
         {
@@ -56,8 +56,7 @@ namespace Autodesk.AutoCAD.CustomMigrator
         public void ConvertToCUIx(ProfileMigrator profileMigrator, string productRegKey, bool isMainMenu)
         {
             // Support file names are built from the lower-case product id (as for acad.lin).
-            string productId = (profileMigrator != null && profileMigrator.DestProdInfo != null
-                ? profileMigrator.DestProdInfo.m_productId : "acad").ToLowerInvariant();
+            string productId = profileMigrator.DestProdInfo.m_productId.ToLowerInvariant();
             string targetProfile = ReleaseToReleaseMigrator.CurrentTargetProfilePath;
             string mainCuiFile = null;
             using (RegistryKey genConfig = OpenTargetGeneralConfiguration(targetProfile, false))
@@ -100,7 +99,7 @@ namespace Autodesk.AutoCAD.CustomMigrator
             }
             LoadTarget = !menu.IsEmpty;
 
-            string logMessage = string.Format("Converted the menu file {0} to {1} ({2} menus, {3} toolbars).",
+            string logMessage = string.Format(LocalResources.GetString("LOG_MENU_FILE_CONVERTED"),
                 OriginalSource, TargetCUIPath, menu.PopMenuCount, menu.ToolbarCount);
             m_logger.Log2File(logMessage);
             m_logger.LogXMLElement(LogOperation.Information, LogCategory.Change, logMessage);
@@ -194,7 +193,16 @@ namespace Autodesk.AutoCAD.CustomMigrator
                 {
                     return null;
                 }
-                basePath = migrator.Migrator.SourceProdInfo.m_regRootKey.GetRoamableRootFolder() + "Support\\" + basePath;
+                ProductInfo source = migrator.Migrator.SourceProdInfo;
+                foreach (string menuExtension in new[] { ".mns", ".mnu" })
+                {
+                    string found = Migrator.FindFirstDefaultSupportFile(source.isAcad, basePath + menuExtension, source.m_regRootKey);
+                    if (found != null)
+                    {
+                        return found;
+                    }
+                }
+                return null;
             }
             foreach (string candidate in new[] { basePath + ".mns", basePath + ".mnu" })
             {

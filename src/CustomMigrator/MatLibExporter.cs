@@ -7,7 +7,8 @@ namespace Autodesk.AutoCAD.CustomMigrator
 {
     /// <summary>
     /// Adds the material libraries of the product to its settings package: the library files
-    /// (*.adsklib) of the materials folder beside the favorite materials library.
+    /// (*.adsklib) of the materials folder beside the favorite materials library and of its
+    /// sub-folders.
     /// </summary>
     public class MatLibExporter
     {

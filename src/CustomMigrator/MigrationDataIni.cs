@@ -22,10 +22,14 @@ namespace Autodesk.AutoCAD.CustomMigrator
         {
             lastMigrationTime = DateTime.MinValue;
             if (string.IsNullOrEmpty(roamingRootFolder))
+            {
                 return false;
+            }
             string path = Path.Combine(roamingRootFolder, MutexStartupEnvironment.MigrationFolderName, FileName);
             if (!File.Exists(path))
+            {
                 return false;
+            }
 
             bool inSection = false;
             foreach (string rawLine in File.ReadAllLines(path))
@@ -38,7 +42,9 @@ namespace Autodesk.AutoCAD.CustomMigrator
                 }
                 int equals = line.IndexOf('=');
                 if (!inSection || equals < 0 || !line.Substring(0, equals).Trim().Equals(TimeKey, StringComparison.OrdinalIgnoreCase))
+                {
                     continue;
+                }
                 return DateTime.TryParseExact(line.Substring(equals + 1).Trim(), "o",
                     CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out lastMigrationTime);
             }
@@ -46,7 +52,7 @@ namespace Autodesk.AutoCAD.CustomMigrator
         }
 
         /// <summary>
-        /// Records the time a migration finished; called when the has-migrated marker is written.
+        /// Records the time a migration finished; called when a migration is marked as done.
         /// </summary>
         public static void SetLastMigrationTime(string roamingRootFolder, DateTime migrationTime)
         {

@@ -208,14 +208,15 @@ namespace Autodesk.AutoCAD.CustomMigrator
 
         /// <summary>
         /// Records a migration into the migrator's destination: HasMigrated (the state) under the
-        /// current user's product key, and the time in the destination's roaming folder.
+        /// current user's product key and, for state 0 (migrated), the time in the destination's
+        /// roaming folder.
         /// </summary>
         public static void SetHasMigrated(Migrator migrator, int state)
         {
             string productRegKey = migrator.destProductInfo().m_regRootKey;
             SetUserValue(productRegKey, HasMigratedValue, state);
             string roamingRoot = MigUtil.GetRoamableRootFolder(productRegKey);
-            if (roamingRoot != null)
+            if (state == 0 && roamingRoot != null)
             {
                 MigrationDataIni.SetLastMigrationTime(roamingRoot, DateTime.Now);
             }

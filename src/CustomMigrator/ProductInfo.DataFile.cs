@@ -9,7 +9,9 @@ namespace Autodesk.AutoCAD.CustomMigrator
         /// <summary>
         /// Takes over the product facts and folder variables recorded in the settings package's
         /// data file, so that this product stands for the release the package was exported from,
-        /// and notes the folder the package's files are extracted to.
+        /// and notes the folder the package's files are extracted to. A fact the file lacks keeps its value, except those the import compares
+        /// with the installed release (version, product id and tag, language): without them the
+        /// package matches no release.
         /// </summary>
         public void PostProcessDataFile()
         {

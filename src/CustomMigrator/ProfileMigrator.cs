@@ -511,9 +511,15 @@ namespace Autodesk.AutoCAD.CustomMigrator
                         var strings = new List<string>();
                         foreach (XmlElement s in value.SelectNodes("String"))
                         {
-                            strings.Add(translate(relativeKey, name, s.InnerText) ?? s.InnerText);
+                            string text = translate(relativeKey, name, s.InnerText);
+                            if (text == null)
+                            {
+                                strings = null;
+                                break;
+                            }
+                            strings.Add(text);
                         }
-                        data = strings.ToArray();
+                        data = strings == null ? null : strings.ToArray();
                         break;
                     default:
                         data = translate(relativeKey, name, value.InnerText);

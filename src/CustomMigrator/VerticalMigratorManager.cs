@@ -1,5 +1,6 @@
 using System;
 using System.Reflection;
+using System.Runtime.ExceptionServices;
 using Microsoft.Win32;
 
 namespace Autodesk.AutoCAD.CustomMigrator
@@ -42,12 +43,25 @@ namespace Autodesk.AutoCAD.CustomMigrator
         }
 
         /// <summary>
-        /// Calls the named entry point; the callee may write back into args.
+        /// Calls the named entry point; the callee may write back into args. An exception the
+        /// entry point throws reaches the caller; nothing happens when the product is not
+        /// vertical or has no such method.
         /// </summary>
         public void CallVerticalMigration(string methodName, object[] args)
         {
-            object result;
-            CallVerticalMigration(methodName, args, out result);
+            MethodInfo method = FindMethod(methodName, args);
+            if (method == null)
+            {
+                return;
+            }
+            try
+            {
+                method.Invoke(m_migrator, args);
+            }
+            catch (TargetInvocationException e)
+            {
+                ExceptionDispatchInfo.Capture(e.InnerException ?? e).Throw();
+            }
         }
 
         /// <summary>
@@ -58,29 +72,42 @@ namespace Autodesk.AutoCAD.CustomMigrator
         public bool CallVerticalMigration(string methodName, object[] args, out object result)
         {
             result = null;
-            if (m_migrator == null)
+            MethodInfo method = FindMethod(methodName, args);
+            if (method == null)
             {
                 return false;
+            }
+            try
+            {
+                result = method.Invoke(m_migrator, args);
+                return true;
+            }
+            catch (Exception)
+            {
+                result = null;
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// The public instance method of that name taking as many arguments as given, or null
+        /// (also when the product is not vertical).
+        /// </summary>
+        private MethodInfo FindMethod(string methodName, object[] args)
+        {
+            if (m_migrator == null)
+            {
+                return null;
             }
             int count = args == null ? 0 : args.Length;
             foreach (MethodInfo method in m_migrator.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance))
             {
-                if (method.Name != methodName || method.GetParameters().Length != count)
+                if (method.Name == methodName && method.GetParameters().Length == count)
                 {
-                    continue;
-                }
-                try
-                {
-                    result = method.Invoke(m_migrator, args);
-                    return true;
-                }
-                catch (Exception)
-                {
-                    result = null;
-                    return false;
+                    return method;
                 }
             }
-            return false;
+            return null;
         }
 
         /// <summary>

@@ -19,7 +19,7 @@ namespace Autodesk.AutoCAD.CustomMigrator
         /// <summary>
         /// Extension added to the name of a downloaded copy not yet in place.
         /// </summary>
-        public const string DownloadExtension = ".download";
+        private const string DownloadExtension = ".download";
 
         /// <summary>
         /// Puts a downloaded whitelist file in place: a download that reads as XML replaces the

@@ -117,9 +117,9 @@ namespace Autodesk.AutoCAD.ValraTro
             }
 
             logMessage = String.Format(LocalResources.GetString("PC3_SUMMARY_WITHOUT_PATH"), count);
-            SummaryReportLogUtil.LogData.AddPlotFilesXMLElement(SummaryReportLogSection.PlotFiles, LogOperation.Migrate, SummaryReportLogCategory.NewConvertedFile, logMessage);
-            SummaryReportLogUtil.LogData.AddPlotFilesXMLElement(SummaryReportLogSection.PlotFiles, LogOperation.Migrate, SummaryReportLogCategory.SourceFile, src);
-            SummaryReportLogUtil.LogData.AddPlotFilesXMLElement(SummaryReportLogSection.PlotFiles, LogOperation.Migrate, SummaryReportLogCategory.TargetFile, dest);
+            SummaryReportLogUtil.LogData.AddPlotFilesXMLElement(SummaryReportLogSection.PlotterConfigFiles, LogOperation.Migrate, SummaryReportLogCategory.NewConvertedFile, logMessage);
+            SummaryReportLogUtil.LogData.AddPlotFilesXMLElement(SummaryReportLogSection.PlotterConfigFiles, LogOperation.Migrate, SummaryReportLogCategory.SourceFile, src);
+            SummaryReportLogUtil.LogData.AddPlotFilesXMLElement(SummaryReportLogSection.PlotterConfigFiles, LogOperation.Migrate, SummaryReportLogCategory.TargetFile, dest);
         }
 
         /// <summary>
@@ -154,10 +154,10 @@ namespace Autodesk.AutoCAD.ValraTro
             Logger.Log2File(LocalResources.GetString("LOG_LINE"));
             string[] lines =
             {
-                String.Format("Source: {0} ({1})", source.m_productName, source.m_regRootKey),
-                String.Format("Target: {0} ({1})", dest.m_productName, dest.m_regRootKey),
-                String.Format("Tool version: {0}", MigUtil.GetExecutingAssemblyFileVersion()),
-                String.Format("Started: {0}", DateTime.Now),
+                String.Format(LocalResources.GetString("LOG_HEADER_SOURCE"), source.m_productName, source.m_regRootKey),
+                String.Format(LocalResources.GetString("LOG_HEADER_TARGET"), dest.m_productName, dest.m_regRootKey),
+                String.Format(LocalResources.GetString("LOG_HEADER_TOOL_VERSION"), MigUtil.GetExecutingAssemblyFileVersion()),
+                String.Format(LocalResources.GetString("LOG_HEADER_STARTED"), DateTime.Now),
                 String.Format(LocalResources.GetString("LOG_HEADER3"), dest.m_productName),
             };
             Logger.LogXMLStartSection(LogSection.Product);

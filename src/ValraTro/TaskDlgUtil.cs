@@ -45,7 +45,9 @@ namespace Autodesk.AutoCAD.ValraTro
         {
             XmlElement definition = FindDialog(taskDialogKey);
             if (definition == null)
+            {
                 throw new ArgumentException("No task dialog " + taskDialogKey + " in " + TaskDialogsUri, nameof(taskDialogKey));
+            }
 
             TaskDialog taskDialog = new TaskDialog
             {
@@ -58,13 +60,19 @@ namespace Autodesk.AutoCAD.ValraTro
             };
             int defaultButton;
             if (int.TryParse(definition.GetAttribute("DefaultButton"), out defaultButton))
+            {
                 taskDialog.DefaultButton = defaultButton;
+            }
             foreach (XmlElement property in definition.ChildNodes.OfType<XmlElement>())
             {
                 if (!property.LocalName.EndsWith(".Buttons", StringComparison.Ordinal))
+                {
                     continue;
+                }
                 foreach (XmlElement button in property.ChildNodes.OfType<XmlElement>())
+                {
                     taskDialog.Buttons.Add(new TaskDialogButton(int.Parse(button.GetAttribute("Id")), GetText(button, "Text")));
+                }
             }
             return taskDialog.Show(IntPtr.Zero);
         }
@@ -96,7 +104,9 @@ namespace Autodesk.AutoCAD.ValraTro
         private XmlElement FindDialog(string taskDialogKey)
         {
             if (m_dialogs == null)
+            {
                 m_dialogs = LoadDialogs(TaskDialogsUri);
+            }
             return m_dialogs.DocumentElement.ChildNodes.OfType<XmlElement>()
                 .FirstOrDefault(e => e.GetAttribute("Key", XamlNamespace) == taskDialogKey);
         }
@@ -110,7 +120,9 @@ namespace Autodesk.AutoCAD.ValraTro
             string path = uri.OriginalString.TrimStart('/');
             int marker = path.IndexOf(ComponentMarker, StringComparison.OrdinalIgnoreCase);
             if (marker < 0)
+            {
                 throw new ArgumentException("Not a component resource: " + uri, nameof(uri));
+            }
             string assemblyName = path.Substring(0, marker);
             string resourceName = path.Substring(marker + ComponentMarker.Length);
 
@@ -120,23 +132,33 @@ namespace Autodesk.AutoCAD.ValraTro
             string name = assembly.GetManifestResourceNames()
                 .FirstOrDefault(n => n.Equals(resourceName, StringComparison.OrdinalIgnoreCase));
             if (name == null)
+            {
                 throw new FileNotFoundException("No resource " + resourceName + " in " + assemblyName, resourceName);
+            }
 
             XmlDocument document = new XmlDocument();
             using (Stream stream = assembly.GetManifestResourceStream(name))
+            {
                 document.Load(stream);
+            }
             return document;
         }
 
         private string GetText(XmlElement element, string attribute)
         {
             if (!element.HasAttribute(attribute))
+            {
                 return null;
+            }
             string text = element.GetAttribute(attribute);
             if (text.StartsWith("{}", StringComparison.Ordinal))
+            {
                 text = text.Substring(2);
+            }
             foreach (KeyValuePair<string, string> pair in Dictionary)
+            {
                 text = text.Replace("{" + pair.Key + "}", pair.Value);
+            }
             return text;
         }
     }

@@ -27,7 +27,7 @@ namespace Autodesk.AutoCAD.ValraTro
             info.ProductInfo = product;
             info.AcadVersion = product.m_productName.Split('-')[0].Trim();
 
-            using (RegistryKey profiles = Registry.CurrentUser.OpenSubKey(product.m_regRootKey + @"\Profiles"))
+            using (RegistryKey profiles = Registry.CurrentUser.OpenSubKey(product.m_regRootKey.StripWOWFromCURegKey() + @"\Profiles"))
             {
                 if (profiles != null)
                 {

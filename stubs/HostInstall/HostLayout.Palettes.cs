@@ -37,13 +37,6 @@ namespace HostInstall
         /// <summary>The tool on the user's palette.</summary>
         public const string UserToolId = "65C20A96-91AE-499C-82E1-F0ECCF4D35EA";
 
-        /// <summary>Every id the releases ship, which the migration data lists as shipped palette ids.</summary>
-        public static readonly string[] ShippedPaletteIds =
-        {
-            PaletteCatalogId, DrawPaletteId, LineToolId, CircleToolId, ArcToolId, PolygonToolId,
-            AnnotatePaletteId, TextToolId, AuthorCatalogId, BlocksPaletteId, DoorToolId,
-        };
-
         /// <summary>File of the shipped tool palette catalog in a palette folder.</summary>
         public const string PaletteCatalogFile = "SamplePalettes.atc";
         /// <summary>File of the user's catalog in <see cref="UserPaletteFolder"/>.</summary>

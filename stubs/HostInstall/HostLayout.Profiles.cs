@@ -10,7 +10,7 @@ namespace HostInstall
         /// <summary>The older release's second profile.</summary>
         public const string SecondProfile = "Drafting";
         /// <summary>Menu group of the pre-customization-file release's main legacy menu.</summary>
-        public const string LegacyMenuGroup = "LEGACY";
+        private const string LegacyMenuGroup = "LEGACY";
         /// <summary>Menu group of its partial legacy menu.</summary>
         public const string LegacyPartialGroup = "MYTOOLS";
 

@@ -28,6 +28,7 @@ namespace ValraTro.Tests
                 string copy = Path.Combine(host.Dir, "copy.cuix");
                 File.Copy(MainCuix(host.Newer), copy);
                 var explicitTarget = host.Run("/inplace", "/source", MainCuix(host.Older), "/target", copy, "/consolelog");
+                Assert.True(explicitTarget.ExitCode == 0, explicitTarget.Output);
                 var mainTarget = host.Run("/inplace", "/source", MainCuix(host.Older), "/consolelog");
                 Assert.Contains("was merged into", mainTarget.Output);
 
@@ -59,11 +60,11 @@ namespace ValraTro.Tests
             }
         }
 
-        /// <summary>The generic migrator with the older release (R24.0) as the source release.</summary>
+        /// <summary>The generic migrator with the older release (R24.0) as the source release; logs in <c>logDir</c>.</summary>
         class FromOlderReleaseMigrator : GenericUIElementMigrator
         {
-            public FromOlderReleaseMigrator(CustomizationSection source, CustomizationSection target)
-                : base(source, target, new MigrationLogger(Path.GetTempPath()))
+            public FromOlderReleaseMigrator(CustomizationSection source, CustomizationSection target, string logDir)
+                : base(source, target, new MigrationLogger(logDir))
             {
             }
 
@@ -79,52 +80,69 @@ namespace ValraTro.Tests
 
         static string[] Ids(CustomizationCollection items) => items.Cast<CustomizationElement>().Select(e => e.ElementID).ToArray();
 
+        static string ScratchDir() =>
+            Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "cui-rule-" + System.Guid.NewGuid().ToString("N"))).FullName;
+
         [Fact]
         public void UserModifiedContainerIsReplacedAndNewerTargetItemsKeepTheirPlace()
         {
-            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "cui-rule-" + System.Guid.NewGuid().ToString("N"))).FullName;
-            const string a = "<ToolbarButton UID='A' Revision='23.0.0.0'/>", b = "<ToolbarButton UID='B' Revision='23.0.0.0'/>";
-            var source = Section(dir, "s.cuix", "<Toolbars><Toolbar UID='TB' Name='Mine' Revision='24.0.1.1' UserModified='true'>"
-                + a + "<ToolbarButton UID='U' Revision='24.0.1.1' UserModified='true'/>" + b + "</Toolbar></Toolbars>");
-            var target = Section(dir, "t.cuix", "<Toolbars><Toolbar UID='TB' Name='Shipped' Revision='25.0.0.0'>"
-                + a + "<ToolbarButton UID='N' Revision='25.0.0.0'/>" + b + "</Toolbar></Toolbars>");
+            string dir = ScratchDir();
+            try
+            {
+                const string a = "<ToolbarButton UID='A' Revision='23.0.0.0'/>", b = "<ToolbarButton UID='B' Revision='23.0.0.0'/>";
+                var source = Section(dir, "s.cuix", "<Toolbars><Toolbar UID='TB' Name='Mine' Revision='24.0.1.1' UserModified='true'>"
+                    + a + "<ToolbarButton UID='U' Revision='24.0.1.1' UserModified='true'/>" + b + "</Toolbar></Toolbars>");
+                var target = Section(dir, "t.cuix", "<Toolbars><Toolbar UID='TB' Name='Shipped' Revision='25.0.0.0'>"
+                    + a + "<ToolbarButton UID='N' Revision='25.0.0.0'/>" + b + "</Toolbar></Toolbars>");
 
-            new FromOlderReleaseMigrator(source, target).Migrate(source.MenuGroup.Toolbars, target.MenuGroup.Toolbars);
+                new FromOlderReleaseMigrator(source, target, dir).Migrate(source.MenuGroup.Toolbars, target.MenuGroup.Toolbars);
 
-            var toolbar = (Toolbar)target.getMenuObj("TB");
-            Assert.Equal(new[] { "A", "N", "U", "B" }, Ids(toolbar.ContainerCollection));
-            target.Save();
-            Assert.Equal("Mine", Attr(XDocument.Load(Path.Combine(dir, "t.cuix")), "TB", "Name"));
-            Directory.Delete(dir, true);
+                var toolbar = (Toolbar)target.getMenuObj("TB");
+                Assert.Equal(new[] { "A", "N", "U", "B" }, Ids(toolbar.ContainerCollection));
+                target.Save();
+                Assert.Equal("Mine", Attr(XDocument.Load(Path.Combine(dir, "t.cuix")), "TB", "Name"));
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
         }
 
         [Fact]
         public void CopiedPanelWhoseIdIsTakenIsRemappedInTabsAndWorkspaces()
         {
-            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "cui-rule-" + System.Guid.NewGuid().ToString("N"))).FullName;
-            const string user = "Revision='24.0.1.1' UserModified='true'";
-            var source = Section(dir, "s.cuix",
-                "<RibbonRoot><RibbonPanelSources><RibbonPanelSource UID='P_MINE' " + user + "><RibbonRow UID='R_MINE' " + user + "/></RibbonPanelSource></RibbonPanelSources>"
-                + "<RibbonTabSources><RibbonTabSource UID='T_HOME' " + user + "><RibbonPanelSourceReference UID='REF_MINE' PanelId='P_MINE' " + user + "/></RibbonTabSource></RibbonTabSources></RibbonRoot>"
-                + "<Workspaces><Workspace UID='WS' " + user + "><WSRibbonRoot><WSRibbonTabSourceReference TabId='T_HOME'>"
-                + "<WSRibbonPanelSourceReference PanelId='P_MINE'/></WSRibbonTabSourceReference></WSRibbonRoot></Workspace></Workspaces>");
-            // In the target the panel's id is already held by another element.
-            var target = Section(dir, "t.cuix", "<Toolbars><Toolbar UID='P_MINE'/></Toolbars>"
-                + "<RibbonRoot><RibbonTabSources><RibbonTabSource UID='T_HOME'/></RibbonTabSources></RibbonRoot>"
-                + "<Workspaces><Workspace UID='WS'/></Workspaces>");
-            var logger = new MigrationLogger(dir);
+            string dir = ScratchDir();
+            try
+            {
+                const string user = "Revision='24.0.1.1' UserModified='true'";
+                var source = Section(dir, "s.cuix",
+                    "<RibbonRoot><RibbonPanelSources><RibbonPanelSource UID='P_MINE' " + user + "><RibbonRow UID='R_MINE' " + user + "/></RibbonPanelSource></RibbonPanelSources>"
+                    + "<RibbonTabSources><RibbonTabSource UID='T_HOME' " + user + "><RibbonPanelSourceReference UID='REF_MINE' PanelId='P_MINE' " + user + "/></RibbonTabSource></RibbonTabSources></RibbonRoot>"
+                    + "<Workspaces><Workspace UID='WS' " + user + "><WSRibbonRoot><WSRibbonTabSourceReference TabId='T_HOME'>"
+                    + "<WSRibbonPanelSourceReference PanelId='P_MINE'/></WSRibbonTabSourceReference></WSRibbonRoot></Workspace></Workspaces>");
+                // In the target the panel's id is already held by another element.
+                var target = Section(dir, "t.cuix", "<Toolbars><Toolbar UID='P_MINE'/></Toolbars>"
+                    + "<RibbonRoot><RibbonTabSources><RibbonTabSource UID='T_HOME'/></RibbonTabSources></RibbonRoot>"
+                    + "<Workspaces><Workspace UID='WS'/></Workspaces>");
+                var logger = new MigrationLogger(dir);
 
-            var ribbon = new RibbonMigrator(source, target, logger);
-            ribbon.Migrate();
-            new GenericUIElementMigrator(source, target, logger).Migrate(source.MenuGroup.Workspaces, target.MenuGroup.Workspaces);
-            foreach (Workspace workspace in target.MenuGroup.Workspaces)
-                ribbon.UpdateWorkspaceRibbonRefIDs(workspace.WSRibbonRoot);
+                var ribbon = new RibbonMigrator(source, target, logger);
+                ribbon.Migrate();
+                new GenericUIElementMigrator(source, target, logger).Migrate(source.MenuGroup.Workspaces, target.MenuGroup.Workspaces);
+                foreach (Workspace workspace in target.MenuGroup.Workspaces)
+                    ribbon.UpdateWorkspaceRibbonRefIDs(workspace.WSRibbonRoot);
 
-            Assert.Equal(new[] { "P_MINE_1" }, Ids(target.MenuGroup.RibbonRoot.RibbonPanelSources));
-            Assert.Equal("P_MINE_1", ((RibbonPanelSourceReference)target.MenuGroup.RibbonRoot.RibbonTabSources[0].Items[0]).PanelId);
-            var tab = ((Workspace)target.getMenuObj("WS")).WSRibbonRoot.WorkspaceTabs.Cast<WSRibbonTabSourceReference>().Single();
-            Assert.Equal("P_MINE_1", tab.Panels.Cast<WSRibbonPanelSourceReference>().Single().PanelId);
-            Directory.Delete(dir, true);
+                // The tab and the workspace reference the id the copied panel has in the target.
+                string panelId = Ids(target.MenuGroup.RibbonRoot.RibbonPanelSources).Single();
+                Assert.NotEqual("P_MINE", panelId);
+                Assert.Equal(panelId, ((RibbonPanelSourceReference)target.MenuGroup.RibbonRoot.RibbonTabSources[0].Items[0]).PanelId);
+                var tab = ((Workspace)target.getMenuObj("WS")).WSRibbonRoot.WorkspaceTabs.Cast<WSRibbonTabSourceReference>().Single();
+                Assert.Equal(panelId, tab.Panels.Cast<WSRibbonPanelSourceReference>().Single().PanelId);
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
         }
     }
 }

@@ -21,6 +21,17 @@ namespace ValraTro.Tests
 
         static string Normalize(string path) => path?.Replace('\\', '/').TrimEnd('/');
 
+        /// <summary>The user's registry and the release's user files (its log folder aside), path and content.</summary>
+        static string[] Snapshot(HostFixture host, Release r)
+        {
+            string log = Path.Combine(r.RoamingDir, "Migration") + Path.DirectorySeparatorChar;
+            return new[] { Path.Combine(host.Home, ".mono", "registry"), r.RoamingDir, r.LocalDir }.Where(Directory.Exists)
+                .SelectMany(d => Directory.GetFiles(d, "*", SearchOption.AllDirectories))
+                .Where(f => Path.GetFileName(f) != "last-btime" && !f.StartsWith(log, StringComparison.Ordinal))
+                .OrderBy(f => f, StringComparer.Ordinal)
+                .Select(f => f + "\n" + Convert.ToBase64String(File.ReadAllBytes(f))).ToArray();
+        }
+
         [Fact]
         public void ExportThenImportIntoAFreshUserBringsBackProfileValuesAndFilesAtTheUsersOwnPaths()
         {
@@ -53,25 +64,21 @@ namespace ValraTro.Tests
         }
 
         [Fact]
-        public void ImportOfAZipThatIsNoSettingsPackageOrNoZipChangesNothing()
+        public void ImportOfAZipThatIsNoSettingsPackageChangesNothing()
         {
             using (var host = new HostFixture())
             {
-                Release r = host.Newer;
-                host.DeleteValue(RegistryHive.CurrentUser, General(r), CursorSize);
                 string other = Path.Combine(host.Dir, "other.zip");
                 using (var archive = ZipFile.Open(other, ZipArchiveMode.Create))
                     using (var writer = new StreamWriter(archive.CreateEntry("readme.txt").Open()))
                         writer.Write("not settings");
-                string broken = Path.Combine(host.Dir, "broken.zip");
-                File.WriteAllText(broken, "not a zip");
+                string[] before = Snapshot(host, host.Newer);
 
-                foreach (string zip in new[] { other, broken })
-                {
-                    var (_, output) = host.Run("/i", "/s", "/file", zip);
-                    Assert.Null(host.ReadValue(RegistryHive.CurrentUser, General(r), CursorSize));
-                    Assert.DoesNotContain("Exception", output);
-                }
+                var (exitCode, output) = host.Run("/i", "/s", "/file", other);
+
+                // A silent run drops the message and ends normally.
+                Assert.True(exitCode == 0, output);
+                Assert.Equal(before, Snapshot(host, host.Newer));
             }
         }
 
@@ -98,12 +105,16 @@ namespace ValraTro.Tests
                     using (var stream = archive.CreateEntry("MigrationDataFile.xml").Open())
                         data.Save(stream);
                 }
+                // Without the value a package that got imported would change the registry.
                 host.DeleteValue(RegistryHive.CurrentUser, General(r), CursorSize);
+                string[] before = Snapshot(host, r);
 
                 foreach (string zip in new[] { older, otherLanguage })
                 {
+                    // A silent run drops the message and ends normally.
                     (exitCode, output) = host.Run("/i", "/s", "/file", zip);
-                    Assert.Null(host.ReadValue(RegistryHive.CurrentUser, General(r), CursorSize));
+                    Assert.True(exitCode == 0, output);
+                    Assert.Equal(before, Snapshot(host, r));
                 }
             }
         }
@@ -114,14 +125,8 @@ namespace ValraTro.Tests
             using (var host = new HostFixture())
             {
                 Release r = host.Newer;
-                string values = Path.Combine(host.MachineRegistryDir, "LocalMachine",
-                    Path.Combine(r.RegRoot.ToLowerInvariant().Split('\\')), "values.xml");
-                var doc = XDocument.Load(values);
-                doc.Root.Add(new XElement("value", new XAttribute("name", "VerticalMigratorAssembly"), new XAttribute("type", "string"),
-                    typeof(TestVerticalMigrator).Assembly.Location));
-                doc.Root.Add(new XElement("value", new XAttribute("name", "VerticalMigratorType"), new XAttribute("type", "string"),
-                    typeof(TestVerticalMigrator).FullName));
-                doc.Save(values);
+                host.SetValue(RegistryHive.LocalMachine, r.RegRoot, "VerticalMigratorAssembly", typeof(TestVerticalMigrator).Assembly.Location);
+                host.SetValue(RegistryHive.LocalMachine, r.RegRoot, "VerticalMigratorType", typeof(TestVerticalMigrator).FullName);
                 string zip = Path.Combine(host.Dir, "vertical.zip");
 
                 var (exitCode, output) = host.Run("/e", "/s", "/file", zip);

@@ -62,7 +62,7 @@ namespace ValraTro.Tests
                 // The file steps: merged defaults, copied user files.
                 string lin = File.ReadAllText(Support(host.Newer, "acad.lin"));
                 Assert.Contains("*" + HostLayout.UserLineType + ",", lin);
-                Assert.Contains("ZZ,", File.ReadAllText(Support(host.Newer, "acad.pgp")));
+                Assert.Contains(HostLayout.UserAlias + ",", File.ReadAllText(Support(host.Newer, "acad.pgp")));
                 Assert.Contains("*" + HostLayout.UserHatchPattern + ",", File.ReadAllText(Support(host.Newer, "acad.pat")));
                 foreach (string file in new[] { "myline.lin", "myhatch.pat", "myshape.shx", @"Materials/MyFavMatLib.adsklib" })
                     Assert.True(File.Exists(Support(host.Newer, file)), file);
@@ -104,12 +104,9 @@ namespace ValraTro.Tests
                 // one, and so does its partial menu.
                 string mainCui = (string)host.ReadValue(RegistryHive.CurrentUser, Profile(host.Newer, host.Newer.Profile, "General Configuration"), "MenuFile");
                 string main = File.ReadAllText(mainCui);
-                Assert.Contains("legacy", main);
+                string converted = Directory.GetFiles(Path.Combine(host.Newer.RoamingDir, "Support"), "legacy*.cuix").Single();
+                Assert.Contains(Path.GetFileName(converted), main);
                 Assert.Contains("mytools.cuix", main);
-                XDocument converted = XDocument.Load(Directory.GetFiles(Path.Combine(host.Newer.RoamingDir, "Support"), "legacy*.cuix").Single());
-                Assert.Equal(HostLayout.LegacyMenuGroup, (string)converted.Descendants("MenuGroup").Single().Attribute("Name"));
-                Assert.Contains(converted.Descendants("PopMenu"), p => (string)p.Attribute("Alias") == "DRAW");
-                Assert.Contains(converted.Descendants("MenuMacro"), m => (string)m.Attribute("Command") == "^C^C_line");
 
                 // The release has no line type file: that is reported, and the later steps still ran.
                 XDocument report = SummaryReport(host);

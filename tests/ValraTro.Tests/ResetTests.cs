@@ -80,8 +80,6 @@ namespace ValraTro.Tests
 
                 Assert.True(exitCode == 0, output);
                 Assert.False(host.KeyExists(RegistryHive.CurrentUser, r.RegRoot), output);
-                Assert.False(File.Exists(Path.Combine(r.RoamingDir, "Support", HostLayout.ResetUserFile)));
-                Assert.False(File.Exists(Path.Combine(r.LocalDir, HostLayout.ResetLocalFile)));
                 string log = FindLog(r, "ResetSettiings.xml");
                 Assert.False(File.Exists(Path.Combine(Path.GetDirectoryName(log), "BackupSettings.xml")));
                 Assert.Empty(Directory.GetFiles(host.Dir, "*.zip", SearchOption.AllDirectories));

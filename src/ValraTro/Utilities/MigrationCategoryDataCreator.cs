@@ -53,7 +53,10 @@ namespace Autodesk.AutoCAD.ValraTro.Utilities
             MigrationData data = new MigrationData { SourceName = version.ToString() };
 
             data.SetCategoryChecked(MigrationCategoryNameGlobalStrings.CategoryName_UserProfiles, m.UserProfilesCheck);
-            data.SetCategoryChecked(MigrationCategoryNameGlobalStrings.CategoryName_CUI, m.CUIFilesCheck);
+            if (version.m_dVersion >= m.Migrator.MinCUIVersion)
+            {
+                data.SetCategoryChecked(MigrationCategoryNameGlobalStrings.CategoryName_CUI, m.CUIFilesCheck);
+            }
             if (!vertical || m.VertManager.SupportToolPaletteMigration())
             {
                 data.SetCategoryChecked(MigrationCategoryNameGlobalStrings.CategoryName_ToolPalettes, m.ToolPaletteFilesCheck);

@@ -21,12 +21,12 @@ namespace Autodesk.ADPDesktopSDK
     public static class ADPDesktopSDKAPI
     {
         /// <summary>Name of the event log in the user's profile folder.</summary>
-        public const string LogFileName = "adp-events.log";
+        private const string LogFileName = "adp-events.log";
 
         private static readonly Dictionary<string, Product> s_sessions = new Dictionary<string, Product>();
 
         /// <summary>The folder given to SetLibraryPath.</summary>
-        public static string LibraryPath { get; private set; }
+        private static string LibraryPath { get; set; }
 
         /// <summary>Tells the service where its libraries are.</summary>
         public static void SetLibraryPath(string path)

@@ -16,7 +16,7 @@ namespace Autodesk.AutoCAD.AcZipInterface
         /// <summary>
         /// The file describing a package; a zip without it is not a settings package.
         /// </summary>
-        public const string DataFileName = "MigrationDataFile.xml";
+        private const string DataFileName = "MigrationDataFile.xml";
 
         /// <summary>
         /// Sub-folder of the extraction folder that the listed files are extracted under.

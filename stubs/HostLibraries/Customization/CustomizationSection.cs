@@ -75,12 +75,6 @@ namespace Autodesk.AutoCAD.Customization
             }
         }
 
-        /// <summary>The file the section is loaded from and saved to.</summary>
-        public string CUIFileName
-        {
-            get { return m_fileName; }
-        }
-
         /// <summary>The menu group of the file.</summary>
         public MenuGroup MenuGroup { get; private set; }
 
@@ -172,7 +166,7 @@ namespace Autodesk.AutoCAD.Customization
         }
 
         /// <summary>The elements of the collection and of their containers, depth first.</summary>
-        internal static IEnumerable<CustomizationElement> Walk(CustomizationCollection collection)
+        private static IEnumerable<CustomizationElement> Walk(CustomizationCollection collection)
         {
             foreach (CustomizationElement element in collection)
             {

@@ -13,8 +13,8 @@ namespace Autodesk.AutoCAD.Customization
             m_items = new CustomizationCollection(this);
         }
 
-        /// <summary>The alias other menus and the program use for the menu.</summary>
-        public string Alias
+        /// <summary>The alias other menus use for the menu.</summary>
+        internal string Alias
         {
             get { return GetProperty("Alias"); }
         }
@@ -70,7 +70,7 @@ namespace Autodesk.AutoCAD.Customization
         }
 
         /// <summary>The alias flyouts use for the toolbar.</summary>
-        public string Alias
+        internal string Alias
         {
             get { return GetProperty("Alias"); }
         }

@@ -1,7 +1,6 @@
 // Stands in for the host's customization-file library: ribbon panels, rows, tabs, tab selectors,
 // workspaces and the ribbon references of workspaces.
 using System.Collections;
-using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Xml.Linq;
 
@@ -14,36 +13,13 @@ namespace Autodesk.AutoCAD.Customization
     {
         /// <summary>
         /// Copies the item, with its children, for the target parent's section (ids the section
-        /// uses are replaced by generated ones); the copy is held by no collection yet. With
-        /// keepReferences true, references to macros and panels keep the ids they have; with
-        /// false, those the target section cannot resolve are cleared.
+        /// uses are replaced by generated ones); the copy is held by no collection yet.
+        /// References to macros and panels keep the ids they have (the program passes
+        /// keepReferences true only).
         /// </summary>
         public RibbonItem MigrateClone(CustomizationElement targetParent, bool keepReferences)
         {
-            RibbonItem copy = (RibbonItem)CopyInto(targetParent.CustomizationSection);
-            if (!keepReferences)
-            {
-                List<CustomizationElement> elements = new List<CustomizationElement> { copy };
-                ICustomizationContainer container = copy as ICustomizationContainer;
-                if (container != null)
-                {
-                    elements.AddRange(CustomizationSection.Walk(container.ContainerCollection));
-                }
-                foreach (CustomizationElement element in elements)
-                {
-                    IReference reference = element as IReference;
-                    if (reference != null && reference.MacroID != null && copy.Section.FindMenuMacro(reference.MacroID) == null)
-                    {
-                        element.SetProperty("MacroID", null);
-                    }
-                    RibbonPanelSourceReference panelReference = element as RibbonPanelSourceReference;
-                    if (panelReference != null && copy.Section.getMenuObj(panelReference.PanelId) == null)
-                    {
-                        panelReference.PanelId = null;
-                    }
-                }
-            }
-            return copy;
+            return (RibbonItem)CopyInto(targetParent.CustomizationSection);
         }
     }
 

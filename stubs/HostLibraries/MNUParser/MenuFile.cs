@@ -24,7 +24,7 @@ namespace Autodesk.AutoCAD.MNUParser
         private readonly List<Menu> m_toolbars = new List<Menu>();
 
         /// <summary>The name of the menu group (***MENUGROUP=).</summary>
-        public string MenuGroupName { get; private set; }
+        private string MenuGroupName { get; set; }
 
         /// <summary>True when the file holds no pop menu and no toolbar.</summary>
         public bool IsEmpty

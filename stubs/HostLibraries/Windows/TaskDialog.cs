@@ -74,10 +74,10 @@ namespace Autodesk.Windows
     public class TaskDialog
     {
         /// <summary>Id of the OK button shown when no button is given.</summary>
-        public const int IdOk = 1;
+        private const int IdOk = 1;
 
         /// <summary>Id Show returns when the dialog is closed without a button (also Esc).</summary>
-        public const int IdCancel = 2;
+        private const int IdCancel = 2;
 
         private const int TextWidth = 440;
 
@@ -104,9 +104,6 @@ namespace Autodesk.Windows
 
         /// <summary>Called with Created once the dialog window exists.</summary>
         public TaskDialogCallback Callback { get; set; }
-
-        /// <summary>Passed to the callback.</summary>
-        public object CallbackData { get; set; }
 
         /// <summary>
         /// Shows the dialog, modal to the owner window (none when IntPtr.Zero), and returns the id
@@ -175,7 +172,7 @@ namespace Autodesk.Windows
                 content.Height = buttonRow.Bottom + buttonRow.Margin.Bottom;
                 form.ClientSize = new Size(content.Width + 24, content.Height + 24);
 
-                form.Load += (sender, e) => Callback?.Invoke(new ActiveTaskDialog(form.Handle), new TaskDialogCallbackArgs(TaskDialogNotification.Created), CallbackData);
+                form.Load += (sender, e) => Callback?.Invoke(new ActiveTaskDialog(form.Handle), new TaskDialogCallbackArgs(TaskDialogNotification.Created), null);
                 if (owner == IntPtr.Zero)
                 {
                     form.ShowDialog();
