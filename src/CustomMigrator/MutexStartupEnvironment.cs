@@ -54,7 +54,7 @@ namespace Autodesk.AutoCAD.CustomMigrator
             if (m_thisProduct == null)
             {
                 m_thisProduct = Migrator.CreateProductInfo(m_productRegRootKey);
-                AddFolderVariables(m_thisProduct, m_productRegRootKey);
+                m_thisProduct.AddFolderVariables(m_productRegRootKey, Environment.GetEnvironmentVariable("USERPROFILE"), true);
             }
 
             m_roamingRootFolder = MigUtil.GetRoamableRootFolder(m_productRegRootKey);
@@ -182,23 +182,6 @@ namespace Autodesk.AutoCAD.CustomMigrator
         public string CustomizationSyncFolder
         {
             get { return m_customizationSyncFolder; }
-        }
-
-        /// <summary>
-        /// Adds the variables of the product's folders (those it has) to the product.
-        /// </summary>
-        private static void AddFolderVariables(ProductInfo product, string productRegKey)
-        {
-            product.EnvVars.Add("InstallFolder", MigUtil.GetAppInstallDir(productRegKey), true);
-            product.EnvVars.Add("LocalRootFolder", MigUtil.GetLocalRootFolder(productRegKey), true);
-            product.EnvVars.Add("RoamableRootFolder", MigUtil.GetRoamableRootFolder(productRegKey), true);
-            product.EnvVars.Add("AllUsersRootFolder", MigUtil.GetAllUsersFolder(productRegKey), true);
-            string userProfile = Environment.GetEnvironmentVariable("USERPROFILE");
-            if (!string.IsNullOrEmpty(userProfile))
-            {
-                product.EnvVars.Add("UserProfileFolder", userProfile, true);
-            }
-            product.EnvVars.Add("TempFolder", MigUtil.GetTempFolder(), true);
         }
 
         /// <summary>

@@ -123,6 +123,23 @@ namespace Autodesk.AutoCAD.CustomMigrator
         }
 
         /// <summary>
+        /// Adds the variables of the product's folders (those it has) and the given user folder;
+        /// an existing variable is replaced only when overwrite is set.
+        /// </summary>
+        internal void AddFolderVariables(string productRegKey, string userProfileFolder, bool overwrite)
+        {
+            EnvVars.Add("InstallFolder", MigUtil.GetAppInstallDir(productRegKey), overwrite);
+            EnvVars.Add("LocalRootFolder", MigUtil.GetLocalRootFolder(productRegKey), overwrite);
+            EnvVars.Add("RoamableRootFolder", MigUtil.GetRoamableRootFolder(productRegKey), overwrite);
+            EnvVars.Add("AllUsersRootFolder", MigUtil.GetAllUsersFolder(productRegKey), overwrite);
+            if (!string.IsNullOrEmpty(userProfileFolder))
+            {
+                EnvVars.Add("UserProfileFolder", userProfileFolder, overwrite);
+            }
+            EnvVars.Add("TempFolder", MigUtil.GetTempFolder(), overwrite);
+        }
+
+        /// <summary>
         /// The display name of the release (e.g. "Host 2025 - English"), else its product name.
         /// </summary>
         public override string ToString()

@@ -139,20 +139,12 @@ namespace Autodesk.AutoCAD.CustomMigrator
         /// </summary>
         internal static void AddFolderVariables(ProductInfo product, string productRegKey)
         {
-            product.EnvVars.Add("InstallFolder", MigUtil.GetAppInstallDir(productRegKey), false);
-            product.EnvVars.Add("LocalRootFolder", MigUtil.GetLocalRootFolder(productRegKey), false);
-            product.EnvVars.Add("RoamableRootFolder", MigUtil.GetRoamableRootFolder(productRegKey), false);
-            product.EnvVars.Add("AllUsersRootFolder", MigUtil.GetAllUsersFolder(productRegKey), false);
             string userProfile = Environment.GetEnvironmentVariable("USERPROFILE");
             if (string.IsNullOrEmpty(userProfile))
             {
                 userProfile = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
             }
-            if (!string.IsNullOrEmpty(userProfile))
-            {
-                product.EnvVars.Add("UserProfileFolder", userProfile, false);
-            }
-            product.EnvVars.Add("TempFolder", MigUtil.GetTempFolder(), false);
+            product.AddFolderVariables(productRegKey, userProfile, false);
         }
 
         /// <summary>
