@@ -36,8 +36,8 @@ namespace Autodesk.AutoCAD.CustomMigrator
         public static IFileLog _logger;
 
         // The customization files of the target product, or the files given as targets.
-        static StringCollection s_targetFiles = new StringCollection();
-        static bool s_targetsGiven;
+        static StringCollection m_targetFiles = new StringCollection();
+        static bool m_targetsGiven;
 
         IFileLog m_logger;
         CUIMigrationLogHelper m_logHelper;
@@ -124,8 +124,8 @@ namespace Autodesk.AutoCAD.CustomMigrator
                     }
                 }
             }
-            s_targetFiles = files;
-            s_targetsGiven = false;
+            m_targetFiles = files;
+            m_targetsGiven = false;
         }
 
         /// <summary>
@@ -134,12 +134,12 @@ namespace Autodesk.AutoCAD.CustomMigrator
         /// </summary>
         public static void SetTargetFiles(StringCollection targetFiles)
         {
-            s_targetFiles = new StringCollection();
+            m_targetFiles = new StringCollection();
             foreach (string file in targetFiles)
             {
-                s_targetFiles.Add(Path.GetFullPath(file));
+                m_targetFiles.Add(Path.GetFullPath(file));
             }
-            s_targetsGiven = true;
+            m_targetsGiven = true;
         }
 
         /// <summary>
@@ -149,7 +149,7 @@ namespace Autodesk.AutoCAD.CustomMigrator
         public static void RemoveUnresolvedReferences(CUIFileMigrator mainFile, IList<CUIFileMigrator> partials)
         {
             if (mainFile == null || mainFile.TargetFile == null || !File.Exists(mainFile.TargetFile)
-                || SamePath(mainFile.TargetFile, mainFile.SourceFile))
+                || MigUtil.SamePath(mainFile.TargetFile, mainFile.SourceFile))
             {
                 return;
             }
@@ -172,7 +172,7 @@ namespace Autodesk.AutoCAD.CustomMigrator
                     }
                     if (partial != null)
                     {
-                        string reference = SamePath(Path.GetDirectoryName(partial.TargetFile), folder)
+                        string reference = MigUtil.SamePath(Path.GetDirectoryName(partial.TargetFile), folder)
                             ? Path.GetFileName(partial.TargetFile) : partial.TargetFile;
                         if (reference != entry)
                         {
@@ -212,7 +212,7 @@ namespace Autodesk.AutoCAD.CustomMigrator
                 return false;
             }
             TargetFile = null;
-            foreach (string file in s_targetFiles)
+            foreach (string file in m_targetFiles)
             {
                 if (string.Equals(Path.GetFileName(file), Path.GetFileName(SourceFile), StringComparison.OrdinalIgnoreCase))
                 {
@@ -220,9 +220,9 @@ namespace Autodesk.AutoCAD.CustomMigrator
                     break;
                 }
             }
-            if (TargetFile == null && s_targetsGiven && s_targetFiles.Count > 0)
+            if (TargetFile == null && m_targetsGiven && m_targetFiles.Count > 0)
             {
-                TargetFile = s_targetFiles[0];
+                TargetFile = m_targetFiles[0];
             }
             return true;
         }
@@ -245,7 +245,7 @@ namespace Autodesk.AutoCAD.CustomMigrator
                 return SetFinalTargetResult.Error;
             }
             TargetFile = Path.GetFullPath(target);
-            if (SamePath(TargetFile, SourceFile))
+            if (MigUtil.SamePath(TargetFile, SourceFile))
             {
                 LogMessage("The customization file {0} is used where it is.", SourceFile);
                 return SetFinalTargetResult.Copied;
@@ -282,7 +282,7 @@ namespace Autodesk.AutoCAD.CustomMigrator
                 Migrator.m_bErrors = true;
                 return SetFinalTargetResult.Error;
             }
-            if (SamePath(target, SourceFile))
+            if (MigUtil.SamePath(target, SourceFile))
             {
                 LogError("The customization file {0} cannot be merged into itself.", target);
                 return SetFinalTargetResult.Error;
@@ -307,7 +307,7 @@ namespace Autodesk.AutoCAD.CustomMigrator
         /// </summary>
         public bool MergeFiles()
         {
-            if (SourceFile == null || TargetFile == null || !File.Exists(TargetFile) || SamePath(SourceFile, TargetFile))
+            if (SourceFile == null || TargetFile == null || !File.Exists(TargetFile) || MigUtil.SamePath(SourceFile, TargetFile))
             {
                 LogError("The customization file {0} has no other existing file to merge into ({1}).", m_givenSource, TargetFile);
                 Migrator.m_bErrors = true;
@@ -419,7 +419,7 @@ namespace Autodesk.AutoCAD.CustomMigrator
             }
             string sourceFolder = Path.GetDirectoryName(SourceFile);
             string targetFolder = Path.GetDirectoryName(TargetFile);
-            if (SamePath(sourceFolder, targetFolder))
+            if (MigUtil.SamePath(sourceFolder, targetFolder))
             {
                 return;
             }
@@ -510,12 +510,6 @@ namespace Autodesk.AutoCAD.CustomMigrator
             {
                 LogMessage("The file {0} was copied to {1}.", source, target);
             }
-        }
-
-        static bool SamePath(string left, string right)
-        {
-            return left != null && right != null
-                && string.Equals(Path.GetFullPath(left).TrimEnd('/', '\\'), Path.GetFullPath(right).TrimEnd('/', '\\'), StringComparison.OrdinalIgnoreCase);
         }
 
         void LogMessage(string format, params object[] args)

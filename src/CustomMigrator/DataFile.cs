@@ -135,17 +135,6 @@ namespace Autodesk.AutoCAD.CustomMigrator
         }
 
         /// <summary>
-        /// Lists a packed file once.
-        /// </summary>
-        public void AddLooseFile(string file)
-        {
-            if (!LooseFiles.Contains(file, true))
-            {
-                LooseFiles.Add(file);
-            }
-        }
-
-        /// <summary>
         /// Writes the data file.
         /// </summary>
         public void Save()

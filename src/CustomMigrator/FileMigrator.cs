@@ -138,7 +138,7 @@ namespace Autodesk.AutoCAD.CustomMigrator
             {
                 return copied;
             }
-            if (string.Equals(Path.GetFullPath(sourceDir).TrimEnd('\\', '/'), Path.GetFullPath(targetDir).TrimEnd('\\', '/'), StringComparison.OrdinalIgnoreCase))
+            if (MigUtil.SamePath(sourceDir, targetDir))
             {
                 return copied;
             }

@@ -27,8 +27,5 @@ namespace Autodesk.AutoCAD.CustomMigrator
     /// </summary>
     public interface IFileLog : IXmlLog, ITxtLog
     {
-        XmlLogger XmlLogger { get; set; }
-
-        TxtLogger TxtLogger { get; set; }
     }
 }

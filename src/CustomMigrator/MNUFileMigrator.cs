@@ -77,26 +77,8 @@ namespace Autodesk.AutoCAD.CustomMigrator
                 TargetCUIPath = Path.Combine(supportDir, name + "_mnu" + CustomizationSection.EXTENSION_OPC);
             }
 
-            // The program initializes the parser for the whole run; one not yet initialized is
-            // initialized for this conversion only.
-            MenuFile menu;
-            bool initialize = !Parser.IsInitialized;
-            if (initialize)
-            {
-                Parser.Initialize();
-            }
-            try
-            {
-                menu = MenuFile.Read(OriginalSource);
-                menu.SaveAsCustomizationFile(TargetCUIPath);
-            }
-            finally
-            {
-                if (initialize)
-                {
-                    Parser.Terminate();
-                }
-            }
+            MenuFile menu = MenuFile.Read(OriginalSource);
+            menu.SaveAsCustomizationFile(TargetCUIPath);
             LoadTarget = !menu.IsEmpty;
 
             string logMessage = string.Format(LocalResources.GetString("LOG_MENU_FILE_CONVERTED"),

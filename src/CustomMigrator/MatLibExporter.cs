@@ -39,16 +39,8 @@ namespace Autodesk.AutoCAD.CustomMigrator
             }
             foreach (string library in Directory.GetFiles(folder, "*.adsklib", SearchOption.AllDirectories))
             {
-                if (m_product.zipInt.addFileToZip(library) == 0)
+                if (!m_product.PackFile(library, m_product.dataFile.MaterialLibraryFiles, m_logger))
                 {
-                    m_product.dataFile.MaterialLibraryFiles.Add(library);
-                    string message = string.Format(LocalResources.GetString("LOG_FILE_COPY"), library, m_product.m_zipFileName);
-                    m_logger.LogXMLElement(LogOperation.Info, LogCategory.File, message);
-                    m_logger.Log2File(message);
-                }
-                else
-                {
-                    m_logger.LogXMLElement(LogOperation.Error, LogCategory.Error, string.Format(LocalResources.GetString("ERROR_FILE_IO"), library));
                     Migrator.m_bErrors = true;
                 }
             }

@@ -140,6 +140,28 @@ namespace Autodesk.AutoCAD.CustomMigrator
         }
 
         /// <summary>
+        /// Whether both paths name the same file or folder, whichever separators they use.
+        /// </summary>
+        public static bool SamePath(string left, string right)
+        {
+            char[] separators = { '\\', '/' };
+            return !string.IsNullOrEmpty(left) && !string.IsNullOrEmpty(right)
+                && string.Equals(Path.GetFullPath(left).Replace('/', '\\').TrimEnd(separators), Path.GetFullPath(right).Replace('/', '\\').TrimEnd(separators), StringComparison.OrdinalIgnoreCase);
+        }
+
+        /// <summary>
+        /// Writes the message to the XML and the text log, when there is a log.
+        /// </summary>
+        public static void Log(IFileLog logger, LogOperation operation, LogCategory category, string message)
+        {
+            if (logger != null)
+            {
+                logger.LogXMLElement(operation, category, message);
+                logger.Log2File(message);
+            }
+        }
+
+        /// <summary>
         /// Adds the entry unless the key is already there.
         /// </summary>
         public static void SafeAdd(this StringDictionary dictionary, string key, string value)

@@ -1,7 +1,3 @@
-using System;
-using System.Linq;
-using System.Xml.Linq;
-
 namespace Autodesk.AutoCAD.CustomMigrator
 {
     /// <summary>
@@ -9,14 +5,14 @@ namespace Autodesk.AutoCAD.CustomMigrator
     /// </summary>
     public class MigrationProfileUtil
     {
-        private readonly XDocument m_mapping;
+        private readonly DestProfile m_mapping;
 
         /// <summary>
         /// Loads the mapping file; a missing file throws FileNotFoundException.
         /// </summary>
         public MigrationProfileUtil(string mappingFile)
         {
-            m_mapping = XDocument.Load(mappingFile);
+            m_mapping = DestProfile.Load(mappingFile);
         }
 
         /// <summary>
@@ -26,22 +22,8 @@ namespace Autodesk.AutoCAD.CustomMigrator
         /// </summary>
         public string GetDefaultPath(string regKey)
         {
-            XElement rule = m_mapping.Descendants()
-                .Where(e => e.Name.LocalName == "TransRule")
-                .FirstOrDefault(e => string.Equals(ReadField(e, "SrcRegKey"), regKey, StringComparison.OrdinalIgnoreCase));
-            return rule == null ? null : ReadField(rule, "DefaultLocation");
-        }
-
-        // A field is written either as an attribute or as a child element.
-        private static string ReadField(XElement element, string name)
-        {
-            XAttribute attribute = element.Attributes().FirstOrDefault(a => a.Name.LocalName == name);
-            if (attribute != null)
-            {
-                return attribute.Value;
-            }
-            XElement child = element.Elements().FirstOrDefault(c => c.Name.LocalName == name);
-            return child == null ? null : child.Value;
+            TransRule rule = m_mapping.FindRule(regKey);
+            return rule == null ? null : rule.DefaultLocation;
         }
     }
 }

@@ -15,7 +15,7 @@ namespace Autodesk.AutoCAD.CustomMigrator
         /// Extensions of files that are not settings or belong to this machine (material libraries
         /// travel on their own).
         /// </summary>
-        private static readonly string[] s_skippedExtensions = { ".tmp", ".err", ".cache", ".log", ".cfg", ".dhlp", ".mnr", ".adsklib" };
+        private static readonly string[] m_skippedExtensions = { ".tmp", ".err", ".cache", ".log", ".cfg", ".dhlp", ".mnr", ".adsklib" };
 
         /// <summary>
         /// On export, also pack user folders that lie on network drives.
@@ -35,7 +35,6 @@ namespace Autodesk.AutoCAD.CustomMigrator
             {
                 return;
             }
-            string logFolder = logger != null && logger.XmlLogger != null ? Path.GetDirectoryName(logger.XmlLogger.LogFile) : null;
             string roaming = MigUtil.GetRoamableRootFolder(productRegKey);
             string local = MigUtil.GetLocalRootFolder(productRegKey);
             foreach (string folder in new[] { Below(roaming, "Support"), Below(roaming, "Plotters"), Below(local, "Template") })
@@ -46,18 +45,9 @@ namespace Autodesk.AutoCAD.CustomMigrator
                 }
                 foreach (string file in Directory.GetFiles(folder, "*", SearchOption.AllDirectories))
                 {
-                    if (IsSkipped(file, logFolder, destination.dataFile.FileName))
+                    if (!IsSkipped(file))
                     {
-                        continue;
-                    }
-                    if (destination.zipInt.addFileToZip(file) == 0)
-                    {
-                        destination.dataFile.AddLooseFile(file);
-                        Log(logger, LogOperation.Info, LogCategory.File, "Packed " + file);
-                    }
-                    else
-                    {
-                        Log(logger, LogOperation.Error, LogCategory.Error, string.Format(LocalResources.GetString("ERROR_FILE_IO"), file));
+                        destination.PackFile(file, destination.dataFile.LooseFiles, logger);
                     }
                 }
             }
@@ -68,26 +58,9 @@ namespace Autodesk.AutoCAD.CustomMigrator
             return string.IsNullOrEmpty(root) ? null : root + folder;
         }
 
-        private static bool IsSkipped(string file, string logFolder, string dataFile)
+        private static bool IsSkipped(string file)
         {
-            if (new FileInfo(file).Length == 0 || string.Equals(Path.GetFullPath(file), Path.GetFullPath(dataFile), StringComparison.OrdinalIgnoreCase))
-            {
-                return true;
-            }
-            if (!string.IsNullOrEmpty(logFolder) && string.Equals(Path.GetDirectoryName(Path.GetFullPath(file)), Path.GetFullPath(logFolder), StringComparison.OrdinalIgnoreCase))
-            {
-                return true;
-            }
-            return Array.IndexOf(s_skippedExtensions, Path.GetExtension(file).ToLowerInvariant()) >= 0;
-        }
-
-        private static void Log(IFileLog logger, LogOperation operation, LogCategory category, string message)
-        {
-            if (logger != null)
-            {
-                logger.LogXMLElement(operation, category, message);
-                logger.Log2File(message);
-            }
+            return new FileInfo(file).Length == 0 || Array.IndexOf(m_skippedExtensions, Path.GetExtension(file).ToLowerInvariant()) >= 0;
         }
     }
 }

@@ -1,6 +1,8 @@
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.Globalization;
 using Autodesk.AutoCAD.AcZipInterface;
+using Autodesk.AutoCAD.ValraTro;
 
 namespace Autodesk.AutoCAD.CustomMigrator
 {
@@ -34,6 +36,26 @@ namespace Autodesk.AutoCAD.CustomMigrator
                 EnvVars.Add(variable.Key, variable.Value, true);
             }
             m_zipExtractDir = ZipExtractUtil.ExtractDir;
+        }
+
+        /// <summary>
+        /// Adds a file to the settings package being written and lists it once in list (the data
+        /// file's loose files or material libraries); logs it either way. Returns false when the
+        /// file could not be packed.
+        /// </summary>
+        internal bool PackFile(string file, StringCollection list, IFileLog logger)
+        {
+            if (zipInt.addFileToZip(file) != 0)
+            {
+                MigUtil.Log(logger, LogOperation.Error, LogCategory.Error, string.Format(LocalResources.GetString("ERROR_FILE_IO"), file));
+                return false;
+            }
+            if (!list.Contains(file, true))
+            {
+                list.Add(file);
+            }
+            MigUtil.Log(logger, LogOperation.Info, LogCategory.File, string.Format(LocalResources.GetString("LOG_FILE_COPY"), file, m_zipFileName));
+            return true;
         }
     }
 }

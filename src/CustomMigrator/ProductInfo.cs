@@ -48,7 +48,7 @@ namespace Autodesk.AutoCAD.CustomMigrator
         /// The releases whose changes the migration depends on, oldest first, with their
         /// version numbers: each release check compares with one of them.
         /// </summary>
-        private static readonly KeyValuePair<string, double>[] s_releases =
+        private static readonly KeyValuePair<string, double>[] m_releases =
         {
             new KeyValuePair<string, double>("Rio", 17.2),
             new KeyValuePair<string, double>("Gator", 18.0),
@@ -152,7 +152,7 @@ namespace Autodesk.AutoCAD.CustomMigrator
         /// </summary>
         private bool IsBefore(string release)
         {
-            foreach (KeyValuePair<string, double> known in s_releases)
+            foreach (KeyValuePair<string, double> known in m_releases)
             {
                 if (known.Key == release)
                 {

@@ -107,7 +107,7 @@ namespace Autodesk.AutoCAD.CustomMigrator
                 sourceProfiles = source.dataFile.Profiles;
                 if (sourceProfiles == null)
                 {
-                    Log(LogOperation.Warning, LogCategory.Warning, "The settings package holds no profiles.");
+                    MigUtil.Log(Logger, LogOperation.Warning, LogCategory.Warning, "The settings package holds no profiles.");
                     return true;
                 }
             }
@@ -165,7 +165,7 @@ namespace Autodesk.AutoCAD.CustomMigrator
             {
                 if (key == null)
                 {
-                    Log(LogOperation.Warning, LogCategory.Warning, "No profiles under " + path);
+                    MigUtil.Log(Logger, LogOperation.Warning, LogCategory.Warning, "No profiles under " + path);
                     return;
                 }
                 string current = key.GetValue(string.Empty) as string ?? string.Empty;
@@ -179,7 +179,7 @@ namespace Autodesk.AutoCAD.CustomMigrator
                     {
                         profiles.AppendChild(RegistryTree.Read(profileKey, name, profiles.OwnerDocument));
                     }
-                    Log(LogOperation.Info, LogCategory.Information, "Profile read: " + name);
+                    MigUtil.Log(Logger, LogOperation.Info, LogCategory.Information, "Profile read: " + name);
                 }
             }
         }
@@ -198,12 +198,12 @@ namespace Autodesk.AutoCAD.CustomMigrator
                         {
                             RegistryTree.Write(profile, profileKey, string.Empty, TranslateValue);
                         }
-                        Log(LogOperation.Migrate, LogCategory.Information, "Profile migrated: " + name);
+                        MigUtil.Log(Logger, LogOperation.Migrate, LogCategory.Information, "Profile migrated: " + name);
                     }
                     catch (Exception e) when (e is IOException || e is UnauthorizedAccessException || e is ArgumentException || e is FormatException)
                     {
                         Errors = true;
-                        Log(LogOperation.Error, LogCategory.Error, string.Format(LocalResources.GetString("ERROR_PROFILE"), name + ": " + e.Message));
+                        MigUtil.Log(Logger, LogOperation.Error, LogCategory.Error, string.Format(LocalResources.GetString("ERROR_PROFILE"), name + ": " + e.Message));
                     }
                 }
                 string current = profiles.GetAttribute("Current");
@@ -228,7 +228,7 @@ namespace Autodesk.AutoCAD.CustomMigrator
                     return null;
                 }
                 if (!string.IsNullOrEmpty(rule.DefaultLocation)
-                    && SamePath(value, SrcProdInfo.EnvVars.Expand(rule.DefaultLocation)))
+                    && MigUtil.SamePath(value, SrcProdInfo.EnvVars.Expand(rule.DefaultLocation)))
                 {
                     return DestProdInfo.EnvVars.Expand(rule.DefaultLocation);
                 }
@@ -256,16 +256,6 @@ namespace Autodesk.AutoCAD.CustomMigrator
             }
         }
 
-        private static bool SamePath(string a, string b)
-        {
-            if (string.IsNullOrEmpty(a) || string.IsNullOrEmpty(b))
-            {
-                return false;
-            }
-            char[] separators = { '\\', '/' };
-            return string.Equals(a.Replace('/', '\\').TrimEnd(separators), b.Replace('/', '\\').TrimEnd(separators), StringComparison.OrdinalIgnoreCase);
-        }
-
         /// <summary>
         /// On export, packs the files of the folders and files named by the profile values whose
         /// rule says Pack="Folder" or Pack="File", when they lie outside the product's own
@@ -273,7 +263,6 @@ namespace Autodesk.AutoCAD.CustomMigrator
         /// </summary>
         private void PackProfileFiles(XmlElement profiles)
         {
-            DataFile dataFile = SrcProdInfo.dataFile;
             foreach (TransRule rule in DestProfile.TransRule)
             {
                 if (string.IsNullOrEmpty(rule.Pack))
@@ -294,15 +283,9 @@ namespace Autodesk.AutoCAD.CustomMigrator
                             : (File.Exists(path) ? new[] { path } : new string[0]);
                         foreach (string file in files)
                         {
-                            if (SrcProdInfo.zipInt.addFileToZip(file) == 0)
-                            {
-                                dataFile.AddLooseFile(file);
-                                Log(LogOperation.Info, LogCategory.File, "Packed " + file);
-                            }
-                            else
+                            if (!SrcProdInfo.PackFile(file, SrcProdInfo.dataFile.LooseFiles, Logger))
                             {
                                 Errors = true;
-                                Log(LogOperation.Error, LogCategory.Error, string.Format(LocalResources.GetString("ERROR_FILE_IO"), file));
                             }
                         }
                     }
@@ -320,15 +303,6 @@ namespace Autodesk.AutoCAD.CustomMigrator
                 }
             }
             return false;
-        }
-
-        private void Log(LogOperation operation, LogCategory category, string message)
-        {
-            if (Logger != null)
-            {
-                Logger.LogXMLElement(operation, category, message);
-                Logger.Log2File(message);
-            }
         }
     }
 

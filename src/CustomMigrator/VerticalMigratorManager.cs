@@ -13,7 +13,7 @@ namespace Autodesk.AutoCAD.CustomMigrator
     /// </summary>
     public class VerticalMigratorManager
     {
-        private static VerticalMigratorManager s_manager;
+        private static VerticalMigratorManager m_manager;
 
         private readonly object m_migrator;
 
@@ -27,11 +27,11 @@ namespace Autodesk.AutoCAD.CustomMigrator
         /// </summary>
         public static VerticalMigratorManager GetManager()
         {
-            if (s_manager == null)
+            if (m_manager == null)
             {
-                s_manager = new VerticalMigratorManager(LoadMigrator(MigUtil.GetVerifiedRootKeyFromIni()));
+                m_manager = new VerticalMigratorManager(LoadMigrator(MigUtil.GetVerifiedRootKeyFromIni()));
             }
-            return s_manager;
+            return m_manager;
         }
 
         /// <summary>

@@ -8,14 +8,14 @@ namespace Autodesk.AutoCAD.CustomMigrator
     /// </summary>
     public class WebBasedHelp
     {
-        private static bool s_initialized;
+        private static bool m_initialized;
 
         /// <summary>
         /// Makes help available for this run.
         /// </summary>
         public static void InitializeHelp()
         {
-            s_initialized = true;
+            m_initialized = true;
         }
 
         /// <summary>
@@ -24,7 +24,7 @@ namespace Autodesk.AutoCAD.CustomMigrator
         /// </summary>
         public static void ShowHelp(string helpFilePath, string topicQuery)
         {
-            if (!s_initialized || string.IsNullOrEmpty(helpFilePath))
+            if (!m_initialized || string.IsNullOrEmpty(helpFilePath))
             {
                 return;
             }
@@ -41,7 +41,7 @@ namespace Autodesk.AutoCAD.CustomMigrator
         /// </summary>
         public static void ShutDownHelp()
         {
-            s_initialized = false;
+            m_initialized = false;
         }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Xml;
 
 namespace Autodesk.AutoCAD.CustomMigrator
 {
@@ -22,9 +21,8 @@ namespace Autodesk.AutoCAD.CustomMigrator
         private const string DownloadExtension = ".download";
 
         /// <summary>
-        /// Puts a downloaded whitelist file in place: a download that reads as XML replaces the
-        /// whitelist, one that does not is dropped and the whitelist kept. Nothing is fetched
-        /// here, and a file that cannot be moved stays for the next run.
+        /// Puts a downloaded whitelist file in place: the download replaces the whitelist. Nothing
+        /// is fetched here, and a file that cannot be moved stays for the next run.
         /// </summary>
         public static void SettleDownloadFile()
         {
@@ -41,15 +39,6 @@ namespace Autodesk.AutoCAD.CustomMigrator
             }
             try
             {
-                try
-                {
-                    new XmlDocument().Load(download);
-                }
-                catch (XmlException)
-                {
-                    File.Delete(download);
-                    return;
-                }
                 if (File.Exists(path))
                 {
                     File.Delete(path);

@@ -1,6 +1,3 @@
-using System.IO;
-using System.Linq;
-using System.Reflection;
 using System.Resources;
 
 namespace Autodesk.AutoCAD.ValraTro
@@ -10,7 +7,7 @@ namespace Autodesk.AutoCAD.ValraTro
     /// </summary>
     public static class LocalResources
     {
-        private static readonly ResourceManager m_resources = CreateResourceManager();
+        private static readonly ResourceManager m_resources = new ResourceManager("Autodesk.AutoCAD.ValraTro.LocalResources", typeof(LocalResources).Assembly);
 
         /// <summary>
         /// The string of the key in the current UI culture, or null when there is none.
@@ -18,18 +15,6 @@ namespace Autodesk.AutoCAD.ValraTro
         public static string GetString(string key)
         {
             return m_resources.GetString(key);
-        }
-
-        /// <summary>
-        /// The build names the embedded table after this class or after the root namespace and
-        /// folder, depending on its settings; either name is found.
-        /// </summary>
-        private static ResourceManager CreateResourceManager()
-        {
-            Assembly assembly = typeof(LocalResources).Assembly;
-            string resourceName = assembly.GetManifestResourceNames()
-                .First(name => name.EndsWith(".LocalResources.resources"));
-            return new ResourceManager(Path.GetFileNameWithoutExtension(resourceName), assembly);
         }
     }
 }

@@ -12,8 +12,7 @@ namespace Autodesk.AutoCAD.ValraTro
         /// <summary>
         /// Migrates the selected settings from the source release: opens the log and the summary
         /// report, prepares both releases' folder variables, narrows the choices to what the
-        /// source supports and runs every selected step. A failing step is logged and the next
-        /// one runs. Returns whether the migration ran.
+        /// source supports and runs every selected step. Returns whether the migration ran.
         /// </summary>
         internal bool doMigrate(ProductInfo source, bool anyChecked)
         {
@@ -32,7 +31,6 @@ namespace Autodesk.AutoCAD.ValraTro
                 return false;
             }
             SummaryReportXMLLogger.LogXMLInitialize();
-            LogGeneralInformation(source, dest);
             LogSummaryReport_GeneralInformation(SummaryReportLogUtil.LogData, source, dest);
 
             InitProfileEnvs(source);
@@ -45,20 +43,16 @@ namespace Autodesk.AutoCAD.ValraTro
 
             // MigrateProfiles also runs the menu, tool palette and profile storage steps of
             // each profile, as their own flags say.
-            RunStep(UserProfilesCheck, MigrateProfiles);
-            RunStep(AcadLineFilesCheck, MigrateLineFiles);
-            RunStep(UserLineFilesCheck, MigrateUserLineFiles);
-            RunStep(AcadHatchFilesCheck, MigrateHatchFiles);
-            RunStep(UserHatchFilesCheck, MigrateUserHatchFiles);
-            RunStep(AcadPgpFilesCheck, MigratePGPFiles);
-            RunStep(AcadMyMatLibCheck, MigrateMyFavMaterialLibrary);
-            RunStep(TemplatesCheck, MigrateTemplateFiles);
-            RunStep(ShapeFilesCheck, MigrateShapeFiles);
-            RunStep(PlotFilesCheck, MigratePlotFiles);
-
-            // The summary report is written here, so a silent run has it too; the later call
-            // of the window path finds it finalized and adds nothing.
-            ConvertSummaryReportToXML();
+            if (UserProfilesCheck) MigrateProfiles();
+            if (AcadLineFilesCheck) MigrateLineFiles();
+            if (UserLineFilesCheck) MigrateUserLineFiles();
+            if (AcadHatchFilesCheck) MigrateHatchFiles();
+            if (UserHatchFilesCheck) MigrateUserHatchFiles();
+            if (AcadPgpFilesCheck) MigratePGPFiles();
+            if (AcadMyMatLibCheck) MigrateMyFavMaterialLibrary();
+            if (TemplatesCheck) MigrateTemplateFiles();
+            if (ShapeFilesCheck) MigrateShapeFiles();
+            if (PlotFilesCheck) MigratePlotFiles();
             bRun = true;
             return true;
         }
@@ -120,53 +114,6 @@ namespace Autodesk.AutoCAD.ValraTro
             SummaryReportLogUtil.LogData.AddPlotFilesXMLElement(SummaryReportLogSection.PlotterConfigFiles, LogOperation.Migrate, SummaryReportLogCategory.NewConvertedFile, logMessage);
             SummaryReportLogUtil.LogData.AddPlotFilesXMLElement(SummaryReportLogSection.PlotterConfigFiles, LogOperation.Migrate, SummaryReportLogCategory.SourceFile, src);
             SummaryReportLogUtil.LogData.AddPlotFilesXMLElement(SummaryReportLogSection.PlotterConfigFiles, LogOperation.Migrate, SummaryReportLogCategory.TargetFile, dest);
-        }
-
-        /// <summary>
-        /// Runs one selected step; an exception it lets through is logged, reported in the
-        /// summary and marks the run as having errors, and the migration goes on.
-        /// </summary>
-        private void RunStep(bool selected, Action step)
-        {
-            if (!selected)
-            {
-                return;
-            }
-            try
-            {
-                step();
-            }
-            catch (Exception exc)
-            {
-                string logMessage = String.Format(LocalResources.GetString("ERROR_UNKNOWN"), exc.Message);
-                Logger.Log2File(logMessage + Environment.NewLine + exc);
-                Logger.LogXMLElement(LogOperation.Warning, LogCategory.Error, logMessage);
-                SummaryReportLogUtil.LogData.AddGeneralXMLElement(SummaryReportLogSection.CommonDataFiles, LogOperation.Migrate, SummaryReportLogCategory.Error, logMessage);
-                Migrator.m_bErrors = true;
-            }
-        }
-
-        /// <summary>
-        /// Writes the head of the migration log: the releases, the tool version and the time.
-        /// </summary>
-        private void LogGeneralInformation(ProductInfo source, ProductInfo dest)
-        {
-            Logger.Log2File(LocalResources.GetString("LOG_LINE"));
-            string[] lines =
-            {
-                String.Format(LocalResources.GetString("LOG_HEADER_SOURCE"), source.m_productName, source.m_regRootKey),
-                String.Format(LocalResources.GetString("LOG_HEADER_TARGET"), dest.m_productName, dest.m_regRootKey),
-                String.Format(LocalResources.GetString("LOG_HEADER_TOOL_VERSION"), MigUtil.GetExecutingAssemblyFileVersion()),
-                String.Format(LocalResources.GetString("LOG_HEADER_STARTED"), DateTime.Now),
-                String.Format(LocalResources.GetString("LOG_HEADER3"), dest.m_productName),
-            };
-            Logger.LogXMLStartSection(LogSection.Product);
-            foreach (string line in lines)
-            {
-                Logger.Log2File(line);
-                Logger.LogXMLElement(LogOperation.Information, LogCategory.Information, line);
-            }
-            Logger.LogXMLEndSection();
         }
     }
 }

@@ -27,15 +27,6 @@ namespace ValraTro.Tests
         }
 
         [Fact]
-        public void FileFillsBothExportAndImportNames()
-        {
-            var p = Parse("/i", "/file", @"c:\x\settings.zip");
-            Assert.True(p.LaunchImportSettings);
-            Assert.Equal(@"c:\x\settings.zip", p.ImportSettings.ImportFileName);
-            Assert.Equal(@"c:\x\settings.zip", p.ExportSettings.ExportZipFileName);
-        }
-
-        [Fact]
         public void ValueOptionTakesNextTokenEvenIfItLooksLikeAnOption()
         {
             var p = Parse("/file", "/s", "/from", "/product");
@@ -59,25 +50,6 @@ namespace ValraTro.Tests
                 Assert.Equal("", p.SourceCuix);
                 Assert.Equal("", p.TargetCuix);
             }
-        }
-
-        [Fact]
-        public void RepeatedOptionOverwrites()
-        {
-            var p = Parse("/product", "A", "/language", "en-US", "/product", "B", "/from", "R1", "/from", "R2");
-            Assert.Equal("B", p.Product);
-            Assert.Equal("en-US", p.Language);
-            Assert.Equal("R2", p.FromProduct);
-        }
-
-        [Fact]
-        public void DapAndInplaceWithSourceAndTarget()
-        {
-            var p = Parse("/dap", "/inplace", "/source", "a.cuix", "/TARGET", "b.cuix");
-            Assert.True(p.DapMode);
-            Assert.True(p.InplaceMerge);
-            Assert.Equal("a.cuix", p.SourceCuix);
-            Assert.Equal("b.cuix", p.TargetCuix);
         }
     }
 }

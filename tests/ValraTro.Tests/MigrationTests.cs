@@ -19,15 +19,14 @@ namespace ValraTro.Tests
 
         static string Profile(Release r, string profile, string subKey) => r.RegRoot + @"\Profiles\" + profile + @"\" + subKey;
 
-        /// <summary>The summary report of the last run, found below the scratch folder.</summary>
-        static XDocument SummaryReport(HostFixture host)
+        /// <summary>The migration log of the last run, in the newer release's migration folder.</summary>
+        static XDocument MigrationLog(HostFixture host)
         {
-            string file = Directory.GetFiles(host.Dir, "MigrationSummaryReport.xml", SearchOption.AllDirectories).Single();
-            return XDocument.Load(file);
+            return XDocument.Load(Path.Combine(host.Newer.RoamingDir, "Migration", "Migration.xml"));
         }
 
         [Fact]
-        public void SilentMigrationCarriesProfilesMenusFilesAndReport()
+        public void SilentMigrationCarriesProfilesMenusFilesAndLogsThem()
         {
             using (var host = new HostFixture())
             {
@@ -40,7 +39,7 @@ namespace ValraTro.Tests
                 {
                     string menuFile = (string)host.ReadValue(RegistryHive.CurrentUser, Profile(host.Newer, profile, "General Configuration"), "MenuFile");
                     Assert.StartsWith(host.Newer.RoamingDir, menuFile.Replace('\\', '/'));
-                    Assert.True(File.Exists(menuFile), menuFile);
+                    Assert.Contains("UID=\"POP_USER_TOOLS\"", File.ReadAllText(menuFile));
                     Assert.NotNull(host.ReadValue(RegistryHive.CurrentUser, Profile(host.Newer, profile, "General Configuration"), "EnterpriseMenuFile"));
                 }
                 // The profile storage files: the source's properties over the shipped file's.
@@ -49,15 +48,13 @@ namespace ValraTro.Tests
                 Assert.All(storage, f => Assert.Contains("Theme", File.ReadAllText(f)));
                 Assert.Contains(storage, f => File.ReadAllText(f).Contains("\"red\""));
 
-                // The summary report lists the releases, the profiles and the file steps.
-                XDocument report = SummaryReport(host);
-                string text = report.ToString();
-                Assert.Contains(host.Older.ProductName, text);
+                // The migration log lists the profiles and the file steps.
+                XDocument log = MigrationLog(host);
                 // (the registry may give profile names in lower case)
-                Assert.Contains(report.Descendants("ProfileSection"), s => string.Equals((string)s.Attribute("Name"), HostLayout.SecondProfile, StringComparison.OrdinalIgnoreCase));
-                foreach (string section in new[] { "LineTypeFiles", "HatchPatternFiles", "DefaultAcadPGPFile", "AcadMyFavmatLibFile", "DrawingTmeplateFiles", "ShapeFiles", "PlotFiles" })
-                    Assert.Contains(report.Descendants("Section"), s => (string)s.Attribute("Name") == section);
-                Assert.DoesNotContain(report.Descendants(), e => (string)e.Attribute("Category") == "Error");
+                Assert.Contains(log.Descendants(), e => string.Equals(e.Value, "Profile migrated: " + HostLayout.SecondProfile, StringComparison.OrdinalIgnoreCase));
+                foreach (string section in new[] { "Default line type file", "User line type files", "Default hatch pattern file", "Command alias file", "Favorite materials library" })
+                    Assert.Contains(log.Descendants("Section"), s => (string)s.Attribute("Name") == section);
+                Assert.DoesNotContain(log.Descendants(), e => (string)e.Attribute("Category") == "Error");
 
                 // The file steps: merged defaults, copied user files.
                 string lin = File.ReadAllText(Support(host.Newer, "acad.lin"));
@@ -108,10 +105,11 @@ namespace ValraTro.Tests
                 Assert.Contains(Path.GetFileName(converted), main);
                 Assert.Contains("mytools.cuix", main);
 
-                // The release has no line type file: that is reported, and the later steps still ran.
-                XDocument report = SummaryReport(host);
-                Assert.Contains(report.Descendants(), e => (string)e.Attribute("Category") == "Error" && e.Value.Contains(".lin"));
-                Assert.Contains(report.Descendants("Section"), s => (string)s.Attribute("Name") == "PlotFiles");
+                // The release has no line type file: nothing is merged, and the later steps still ran.
+                XDocument log = MigrationLog(host);
+                Assert.Contains(log.Descendants(), e => e.Value.StartsWith("Migrated 0 acad.lin line types"));
+                Assert.Contains(log.Descendants("Section"), s => (string)s.Attribute("Name") == "Command alias file");
+                Assert.Contains(log.Descendants(), e => (string)e.Attribute("Category") == "Summary");
             }
         }
 

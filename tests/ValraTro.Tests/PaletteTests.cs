@@ -59,8 +59,8 @@ namespace ValraTro.Tests
             var items = Items(Path.Combine(folder, HostLayout.UserCatalogFile));
             Assert.Contains(HostLayout.UserPaletteId, items.Keys);
             Assert.Equal("Walls", (string)items[HostLayout.UserToolId].Attribute("layer"));
-            string report = Directory.GetFiles(m_run.Host.Newer.RoamingDir, "MigrationSummaryReport.xml", SearchOption.AllDirectories).Single();
-            Assert.Contains(XDocument.Load(report).Descendants(), e => (string)e.Attribute("Category") == "CatalogMigration" && e.Value.Contains(HostLayout.UserCatalogFile));
+            var log = XDocument.Load(Path.Combine(m_run.Host.Newer.RoamingDir, "Migration", "Migration.xml"));
+            Assert.Contains(log.Descendants(), e => e.Value.Contains("successfully saved") && e.Value.Contains("Migrated ToolPalette 1/" + HostLayout.UserCatalogFile));
         }
 
         [Fact]

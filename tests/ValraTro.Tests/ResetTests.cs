@@ -37,7 +37,7 @@ namespace ValraTro.Tests
                 Assert.True(File.Exists(Path.Combine(migration, "BackupSettings.xml")));
                 Assert.True(File.Exists(marker));
                 Assert.True(File.Exists(Path.Combine(sync, HostLayout.ResetSyncedFile)));
-                Assert.Empty(UserFiles(r).Where(f => f != marker && !IsIn(f, sync) && !IsIn(f, migration)));
+                Assert.DoesNotContain(UserFiles(r), f => f != marker && !IsIn(f, sync) && !IsIn(f, migration));
 
                 using (var archive = ZipFile.OpenRead(zip))
                 {

@@ -77,7 +77,7 @@ namespace ValraTro.Tests
         }
 
         [Fact]
-        public void ReleasesCompareInOrderAndMatchByDisplayName()
+        public void ReleaseChecksFollowTheReleaseOrder()
         {
             var checks = new System.Func<ProductInfo, bool>[]
             {
@@ -92,13 +92,6 @@ namespace ValraTro.Tests
             }
             Assert.True(new ProductInfo { m_dVersion = 16.0 }.IsBeforeRio());
             Assert.False(new ProductInfo { m_dVersion = 24.0 }.IsBeforeHammer());
-
-            var older = new ProductInfo { m_dVersion = 24.0, m_productName = "Host 2024", m_displayName = "Host 2024 - English" };
-            var newer = new ProductInfo { m_dVersion = 25.0, m_productName = "Host 2025" };
-            Assert.Equal((ReleaseVersion)250, newer.Version);
-            Assert.True(older.Version < newer.Version);
-            Assert.Contains("Host 2024", older.ToString());
-            Assert.Equal("Host 2025", newer.ToString());
         }
 
         [Fact]

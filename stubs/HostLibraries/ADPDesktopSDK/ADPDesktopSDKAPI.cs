@@ -25,13 +25,9 @@ namespace Autodesk.ADPDesktopSDK
 
         private static readonly Dictionary<string, Product> s_sessions = new Dictionary<string, Product>();
 
-        /// <summary>The folder given to SetLibraryPath.</summary>
-        private static string LibraryPath { get; set; }
-
-        /// <summary>Tells the service where its libraries are.</summary>
+        /// <summary>Tells the service where its libraries are; this stand-in loads none.</summary>
         public static void SetLibraryPath(string path)
         {
-            LibraryPath = path;
         }
 
         /// <summary>
