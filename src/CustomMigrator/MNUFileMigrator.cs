@@ -83,8 +83,7 @@ namespace Autodesk.AutoCAD.CustomMigrator
 
             string logMessage = string.Format(LocalResources.GetString("LOG_MENU_FILE_CONVERTED"),
                 OriginalSource, TargetCUIPath, menu.PopMenuCount, menu.ToolbarCount);
-            m_logger.Log2File(logMessage);
-            m_logger.LogXMLElement(LogOperation.Information, LogCategory.Change, logMessage);
+            MigUtil.Log(m_logger, LogOperation.Information, LogCategory.Change, logMessage);
             string profile = ProfileName(targetProfile);
             if (profile != null)
             {

@@ -92,9 +92,7 @@ namespace Autodesk.AutoCAD.CustomMigrator
                 }
                 string target = m_destination.EnvVars.Expand(m_source.EnvVars.Encode(library));
                 CachedFileCopier.Copy(result.ExtractedFiles[extracted++], target, true);
-                string message = string.Format(LocalResources.GetString("COPY_SUMMARY"), library, target);
-                m_logger.LogXMLElement(LogOperation.Info, LogCategory.File, message);
-                m_logger.Log2File(message);
+                MigUtil.Log(m_logger, LogOperation.Info, LogCategory.File, string.Format(LocalResources.GetString("COPY_SUMMARY"), library, target));
             }
         }
     }
