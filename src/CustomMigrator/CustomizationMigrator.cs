@@ -267,7 +267,7 @@ namespace Autodesk.AutoCAD.ValraTro
         }
 
         [System.Runtime.InteropServices.DllImport("gdiplus.dll", SetLastError = true)]
-        static extern void GdiplusShutdown(ref IntPtr token);
+        static extern void GdiplusShutdown(IntPtr token);
 
         [Flags]
         enum Status
@@ -312,7 +312,7 @@ namespace Autodesk.AutoCAD.ValraTro
         {
             if (System.IntPtr.Zero != m_gdiToken)
             {
-                GdiplusShutdown(ref m_gdiToken);
+                GdiplusShutdown(m_gdiToken);
                 // The token is cleared so a second call, such as Dispose after an explicit
                 // finalize, does nothing.
                 m_gdiToken = System.IntPtr.Zero;

@@ -8,11 +8,11 @@ namespace Autodesk.AutoCAD.CustomMigrator
         private readonly DestProfile m_mapping;
 
         /// <summary>
-        /// Loads the mapping file; a missing file throws FileNotFoundException.
+        /// Loads the mapping file; a missing file gives no default paths (the profile step logs it).
         /// </summary>
         public MigrationProfileUtil(string mappingFile)
         {
-            m_mapping = DestProfile.Load(mappingFile);
+            m_mapping = System.IO.File.Exists(mappingFile) ? DestProfile.Load(mappingFile) : null;
         }
 
         /// <summary>
@@ -22,7 +22,7 @@ namespace Autodesk.AutoCAD.CustomMigrator
         /// </summary>
         public string GetDefaultPath(string regKey)
         {
-            TransRule rule = m_mapping.FindRule(regKey);
+            TransRule rule = m_mapping?.FindRule(regKey);
             return rule == null ? null : rule.DefaultLocation;
         }
     }

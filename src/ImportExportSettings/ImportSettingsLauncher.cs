@@ -104,6 +104,7 @@ namespace Autodesk.AutoCAD.ImportExportSettings
             //Get the Import filename
             if (!getImportFileName())
             {
+                StartupEnv.Logger.LogXMLFinalize();
                 return;
             }
 
@@ -121,6 +122,7 @@ namespace Autodesk.AutoCAD.ImportExportSettings
                     str = LocalResources.GetString("ERROR_UNZIPPING_FILE");
                 }
                 ShowMessage(str, LocalResources.GetString("IMPORT_TITLE"));
+                StartupEnv.Logger.LogXMLFinalize();
                 return;
             }
 
@@ -160,6 +162,9 @@ namespace Autodesk.AutoCAD.ImportExportSettings
                                     StartupEnv.ThisProduct.m_version,
                                     StartupEnv.ThisProduct.m_languageTag);
                 ShowMessage(str, LocalResources.GetString("IMPORT_TITLE"));
+                StartupEnv.ThisProduct.zipInt.closeUnzip();
+                File.Delete(StartupEnv.ThisProduct.dataFile.FileName);
+                StartupEnv.Logger.LogXMLFinalize();
                 return;
             }
 

@@ -79,7 +79,7 @@ namespace Autodesk.AutoCAD.ValraTro
                     result = m_cuiFileMigrator.SetFinalTarget(source, defaultTarget, m_startupEnv.ProductRegRootKey); 
                 }
 
-                bool bStatus = true;
+                bool bStatus = result != CUIFileMigrator.SetFinalTargetResult.Error;
 
                 if (result != CUIFileMigrator.SetFinalTargetResult.Error)
                 {

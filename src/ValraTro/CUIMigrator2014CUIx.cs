@@ -77,12 +77,12 @@ namespace Autodesk.AutoCAD.ValraTro
                 if (popMenuRef != null)
                 {
                     PopMenu popMenu = element.CustomizationSection.getPopMenu(popMenuRef.MenuReference);
-                    if (popMenu != null && !String.IsNullOrEmpty(popMenu.ElementID))
+                    if (popMenu != null && !String.IsNullOrEmpty(popMenu.ElementID) && !ClonedSubItemList.Contains(popMenu.ElementID))
                     {
                         ClonedSubItemList.Add(popMenu.ElementID);
-                        // Descends into each referenced menu to collect nested submenus. There is
-                        // no guard against cycles, so mutually referencing menus would recurse
-                        // without end.
+                        // Descends into each referenced menu to collect nested submenus. A menu
+                        // already listed is not entered again, so menus that reference each other
+                        // end the descent.
                         GatherClonedSubItemsRecursively(popMenu);
                     }
                 }
@@ -127,7 +127,7 @@ namespace Autodesk.AutoCAD.ValraTro
                     // Flyouts reference their toolbar by alias, so the toolbar is found by alias
                     // within the element's own menu group.
                     Toolbar targetToolbar = element.CustomizationSection.MenuGroup.Toolbars.FindToolbarWithAlias(flyoutReference.UnqualifiedAlias);
-                    if (targetToolbar != null && !String.IsNullOrEmpty(targetToolbar.ElementID))
+                    if (targetToolbar != null && !String.IsNullOrEmpty(targetToolbar.ElementID) && !ClonedSubItemList.Contains(targetToolbar.ElementID))
                     {
                         ClonedSubItemList.Add(targetToolbar.ElementID);
                         GatherClonedSubItemsRecursively(targetToolbar);

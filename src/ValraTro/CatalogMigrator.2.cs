@@ -98,8 +98,9 @@ namespace Autodesk.AutoCAD.ValraTro
 
         /// <summary>
         /// Loads both schemes, indexes them, then migrates only the palette catalog set. GDI+ must
-        /// start first; if it fails, nothing is loaded and false is returned. Every helper goes
-        /// into the container, so all are disposed when the block ends, on failure too.
+        /// start first; if it fails, nothing is loaded and false is returned, as it is when a
+        /// catalog of the set could not be migrated. Every helper goes into the container, so all
+        /// are disposed when the block ends, on failure too.
         /// </summary>
         protected virtual bool MigrateCore(SchemeInfo sourceInfo, SchemeInfo targetInfo)
         {
@@ -134,9 +135,12 @@ namespace Autodesk.AutoCAD.ValraTro
                 SourceHelper.IndexCatalogs();
                 TargetHelper.IndexCatalogs();
 
-                MigrateCatalogSet(
+                if (!MigrateCatalogSet(
                     SourceHelper.Scheme.GetCatalogSet(CatalogTypeFlags.PaletteCatalog),
-                    TargetHelper.Scheme.GetCatalogSet(CatalogTypeFlags.PaletteCatalog));
+                    TargetHelper.Scheme.GetCatalogSet(CatalogTypeFlags.PaletteCatalog)))
+                {
+                    return false;
+                }
             }
             return true;
         }
@@ -376,9 +380,8 @@ namespace Autodesk.AutoCAD.ValraTro
                 CatalogItem targetChild = targetItem.GetChild(i);
                 CatalogItem sourceChild = SourceHelper.GetItemByID(targetChild.ID, true);
 
-                // This validates the parent, not targetChild, so the result is the same on every
-                // pass of the loop.
-                if (TargetHelper.ValidateItem(targetItem, true))
+                // Each child is validated itself before it is purged or entered.
+                if (TargetHelper.ValidateItem(targetChild, true))
                 {
                     if (null == sourceChild)
                     {

@@ -357,6 +357,11 @@ namespace Autodesk.AutoCAD.ValraTro
                 Logger.LogXMLEndSection();
             }
 
+            // Without the profile migrator the target profiles were not made, so no profile step
+            // below can run.
+            if (profileMigrator == null)
+                return;
+
             // Profiles pass2 : Menu Files
             var processedPartialFiles = new StringCollection();
 
@@ -410,6 +415,7 @@ namespace Autodesk.AutoCAD.ValraTro
                         // points at whichever key MigrateMNUFiles opened last.
                         MigrateMNUFiles(profileMigrator, processedPartialFiles, menuFiles, ref mainMenuFile, ref profileGenConfig);
                     }
+                    profileGenConfig?.Close();
 
                     // Cleared once the menu work for this profile is done, so later steps cannot
                     // pick up a stale profile path.
@@ -632,12 +638,12 @@ namespace Autodesk.AutoCAD.ValraTro
                                 {
                                     if (menu == mainMenuFile)
                                     {
-                                        // The target profile key is opened writable. It must
-                                        // already exist for the target profile; this code does not
-                                        // create it.
+                                        // The target profile key is opened writable. This code
+                                        // does not create it; a target profile without it keeps
+                                        // its menu file.
                                         RegistryKey tempGenConfig = Registry.CurrentUser.OpenSubKey(m_CurrentTargetProfilePath.StripWOWFromCURegKey() + "\\General Configuration", true);
-                                        tempGenConfig.SetValue("MenuFile", cuiFile.TargetFile);
-                                        tempGenConfig.Close();
+                                        tempGenConfig?.SetValue("MenuFile", cuiFile.TargetFile);
+                                        tempGenConfig?.Close();
 
                                         // Add an entry about the change to the menu file
                                         logMessage = string.Format(LocalResources.GetString("LOG_MENU_FILE_CHANGE"), cuiFile.TargetFile);
@@ -648,8 +654,8 @@ namespace Autodesk.AutoCAD.ValraTro
                                     if (menu == enterpriseMenuFile)
                                     {
                                         RegistryKey tempGenConfig = Registry.CurrentUser.OpenSubKey(m_CurrentTargetProfilePath.StripWOWFromCURegKey() + "\\General Configuration", true);
-                                        tempGenConfig.SetValue("EnterpriseMenuFile", cuiFile.TargetFile);
-                                        tempGenConfig.Close();
+                                        tempGenConfig?.SetValue("EnterpriseMenuFile", cuiFile.TargetFile);
+                                        tempGenConfig?.Close();
 
                                         // Add an entry about the change to the enterprise menu file
                                         logMessage = string.Format(LocalResources.GetString("LOG_ENTERPRISE_FILE_CHANGE"), cuiFile.TargetFile);
@@ -769,8 +775,9 @@ namespace Autodesk.AutoCAD.ValraTro
                     {
                         //
                         // Now, go clean up the target file
-                        if (key != null && key.OpenSubKey("InstalledApplications") != null) 
+                        if (key != null && key.OpenSubKey("InstalledApplications") is RegistryKey installedApplications) 
                         {
+                            installedApplications.Close();
                             key.DeleteSubKeyTree("InstalledApplications");
                         }
                     }
@@ -831,6 +838,7 @@ namespace Autodesk.AutoCAD.ValraTro
                 }
 
                 // go get our enterprise and partial menus (if any)
+                genConfig.Close();
                 genConfig = Registry.CurrentUser.OpenSubKey(m_CurrentSourceProfilePath.StripWOWFromCURegKey() + "\\Menus");
                 if (genConfig == null)
                     return;
@@ -867,6 +875,7 @@ namespace Autodesk.AutoCAD.ValraTro
                 //
                 // Migrate our partial (and possibly enterprise) files (we'll skip pre-R13 and
                 // our initial MNU file
+                genConfig.Close();
                 genConfig = Registry.CurrentUser.OpenSubKey(CurrentTargetProfilePath.StripWOWFromCURegKey() + "\\General Configuration");
                 if (genConfig == null)
                     return;

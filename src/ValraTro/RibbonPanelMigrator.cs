@@ -661,7 +661,8 @@ public class RibbonPanelMigrator : AbstractCUIMigrator
         int endIndex = panel.AsContainer().Count;
         if (rowIndex.IsAbovePanelBreak)
         {
-            if (panel.IsPanel())
+            // A panel without a break keeps the whole panel as the range above it.
+            if (panel.IsPanel() && GetPanelBreakIndex(panel.AsPanel()) >= 0)
             {
                 endIndex = GetPanelBreakIndex(panel.AsPanel());
             }

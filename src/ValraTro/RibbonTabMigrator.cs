@@ -98,9 +98,8 @@ public class RibbonTabMigrator : AbstractCUIMigrator
         // on the ribbontabsource.ContainerCollection part
         var tab = sourceItem as RibbonTabSource;
 
-        // Children are detached before the base copy so they are not cloned, and they are put back
-        // on both the source and the new tab afterwards. The same child objects are then restored
-        // into two containers.
+        // Children are detached before the base copy so they are not cloned. Afterwards the source
+        // tab gets them back and the new tab gets copies of them for the target.
         RibbonContainerBackuper backuper = new RibbonContainerBackuper();
         backuper.BackupContainerItems(tab.ContainerCollection);
         tab.ContainerCollection.Clear();
@@ -114,7 +113,10 @@ public class RibbonTabMigrator : AbstractCUIMigrator
 
         // restore
         backuper.RestoreContainerItems(tab.ContainerCollection);
-        backuper.RestoreContainerItems(newTab.ContainerCollection);
+        foreach (RibbonItem item in backuper)
+        {
+            newTab.ContainerCollection.Add(item.MigrateClone(newTab, true));
+        }
         return newTab;
     }
 }

@@ -223,7 +223,7 @@ namespace Autodesk.AutoCAD.ValraTro
                 }
             }
             errorMessage = string.Format(LocalResources.GetString("TOOLPALETTE_CATELOG_COUNT_MIGRATED"), paletteCount, schemeName);
-            Autodesk.AutoCAD.CustomMigrator.SummaryReportLogUtil.LogData.AddToolPaletteXMLElement(profileName, schemeName, LogOperation.log_Task_Failed, SummaryReportLogCategory.CatalogCountMigrated, errorMessage);
+            Autodesk.AutoCAD.CustomMigrator.SummaryReportLogUtil.LogData.AddToolPaletteXMLElement(profileName, schemeName, LogOperation.log_Task_Succeeded, SummaryReportLogCategory.CatalogCountMigrated, errorMessage);
 
             foreach(var str in this.ErrorMessages)
             {
@@ -247,14 +247,14 @@ namespace Autodesk.AutoCAD.ValraTro
 
         protected virtual string GetSourceRegisteredToolsPathFromRegistry(string sourceRegisteredToolsLocation, RegistryKey profileGeneralKey)
         {
-            sourceRegisteredToolsLocation = profileGeneralKey.GetValue("RegisteredToolsPath", GetDefaultPathFromProfile(@"General\RegisteredToolsPath")).ToString();
+            sourceRegisteredToolsLocation = Convert.ToString(profileGeneralKey.GetValue("RegisteredToolsPath", GetDefaultPathFromProfile(@"General\RegisteredToolsPath")));
             sourceRegisteredToolsLocation = sourceRegisteredToolsLocation.Expand(SourceProductInfo);
             return sourceRegisteredToolsLocation;
         }
 
         protected virtual string GetSourcePaletteFileLocationFromRegistry(string registryKeyName, string registryKeyNameInXML, string sourceToolPaletteFileLocation, RegistryKey profileGeneralKey)
         {
-            sourceToolPaletteFileLocation = profileGeneralKey.GetValue(registryKeyName, GetDefaultPathFromProfile(registryKeyNameInXML)).ToString();
+            sourceToolPaletteFileLocation = Convert.ToString(profileGeneralKey.GetValue(registryKeyName, GetDefaultPathFromProfile(registryKeyNameInXML)));
             sourceToolPaletteFileLocation = sourceToolPaletteFileLocation.Expand(SourceProductInfo);
             return sourceToolPaletteFileLocation;
         }

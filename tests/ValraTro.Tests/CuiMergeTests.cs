@@ -60,6 +60,28 @@ namespace ValraTro.Tests
             }
         }
 
+        [Fact]
+        public void InplaceMergeOfAMenuAndAToolbarThatReferToThemselves()
+        {
+            using (var host = new HostFixture())
+            {
+                // Their update revision marks them as the user's; the target does not hold them.
+                const string user = "Revision='24.0.0.1'";
+                string source = Path.Combine(host.Dir, "self.cuix"), target = Path.Combine(host.Dir, "target.cuix");
+                File.WriteAllText(source, "<CustomizationSection><MenuGroup Name='USER'>"
+                    + "<PopMenus><PopMenu UID='PM_SELF' Alias='SELF' " + user + "><PopMenuRef UID='PMR_SELF' MenuReference='SELF' " + user + "/></PopMenu></PopMenus>"
+                    + "<Toolbars><Toolbar UID='TB_SELF' Alias='TBSELF' " + user + "><ToolbarFlyout UID='FO_SELF' ToolbarReference='USER.TBSELF' " + user + "/></Toolbar></Toolbars>"
+                    + "</MenuGroup></CustomizationSection>");
+                File.Copy(MainCuix(host.Newer), target);
+
+                var run = host.Run("/inplace", "/source", source, "/target", target, "/consolelog");
+                Assert.Contains("was merged into", run.Output);
+                var doc = XDocument.Load(target);
+                Assert.Equal(new[] { "PMR_SELF" }, Children(doc, "PM_SELF"));
+                Assert.Equal(new[] { "FO_SELF" }, Children(doc, "TB_SELF"));
+            }
+        }
+
         /// <summary>The generic migrator with the older release (R24.0) as the source release; logs in <c>logDir</c>.</summary>
         class FromOlderReleaseMigrator : GenericUIElementMigrator
         {
@@ -101,6 +123,30 @@ namespace ValraTro.Tests
                 Assert.Equal(new[] { "A", "N", "U", "B" }, Ids(toolbar.ContainerCollection));
                 target.Save();
                 Assert.Equal("Mine", Attr(XDocument.Load(Path.Combine(dir, "t.cuix")), "TB", "Name"));
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+
+        [Fact]
+        public void ModifiedRowOfAPanelWithoutBreakGoesIntoTheTargetRowAtItsPlace()
+        {
+            string dir = ScratchDir();
+            try
+            {
+                // The rows' ids differ, so the row is matched by its place in the panel.
+                var source = Section(dir, "s.cuix", "<RibbonRoot><RibbonPanelSources><RibbonPanelSource UID='P'>"
+                    + "<RibbonRow UID='ROW_MINE'><RibbonCommandButton UID='B_MINE' UserModified='true'/></RibbonRow></RibbonPanelSource></RibbonPanelSources></RibbonRoot>");
+                var target = Section(dir, "t.cuix", "<RibbonRoot><RibbonPanelSources><RibbonPanelSource UID='P'>"
+                    + "<RibbonRow UID='ROW_SHIPPED'><RibbonCommandButton UID='B_SHIPPED'/></RibbonRow></RibbonPanelSource></RibbonPanelSources></RibbonRoot>");
+
+                new RibbonMigrator(source, target, new MigrationLogger(dir)).Migrate();
+
+                var panel = target.MenuGroup.RibbonRoot.RibbonPanelSources[0];
+                Assert.Equal(new[] { "ROW_SHIPPED" }, Ids(panel.Items));
+                Assert.Contains("B_MINE", Ids(((RibbonRow)panel.Items[0]).Items));
             }
             finally
             {

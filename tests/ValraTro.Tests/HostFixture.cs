@@ -32,6 +32,8 @@ namespace ValraTro.Tests
         public Release Older { get; }
         /// <summary>The newer installed release (R25.0).</summary>
         public Release Newer { get; }
+        /// <summary>The ValraTro.exe the runs start; the built one unless a test sets another.</summary>
+        public string Program { get; set; } = FindProgram();
 
         /// <summary>Makes the scratch folder and lays out the host installation in it.</summary>
         public HostFixture() : this(true)
@@ -72,7 +74,7 @@ namespace ValraTro.Tests
         /// </summary>
         public (int ExitCode, string Output) Run(IDictionary<string, string> env, params string[] args)
         {
-            return Start(FindProgram(), env, args);
+            return Start(Program, env, args);
         }
 
         (int ExitCode, string Output) Start(string exe, IDictionary<string, string> env, params string[] args)

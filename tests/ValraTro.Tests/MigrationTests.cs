@@ -76,6 +76,28 @@ namespace ValraTro.Tests
         }
 
         [Fact]
+        public void SilentMigrationWithoutTheMappingFileLogsItAndMigratesTheFiles()
+        {
+            using (var host = new HostFixture())
+            {
+                // A copy of the program without its profile mapping file.
+                string program = Path.Combine(host.Dir, "program");
+                Directory.CreateDirectory(Path.Combine(program, "Migrator"));
+                string built = Path.GetDirectoryName(host.Program);
+                foreach (string file in Directory.GetFiles(built, "*", SearchOption.AllDirectories))
+                    File.Copy(file, Path.Combine(program, file.Substring(built.Length + 1)));
+                File.Delete(Path.Combine(program, "ValraTro.xml"));
+                host.Program = Path.Combine(program, "ValraTro.exe");
+
+                var run = host.Run("/s", "/from", host.Older.ProductName);
+                Assert.True(run.ExitCode == 0, run.Output);
+                Assert.Contains(MigrationLog(host).Descendants(), e => (string)e.Attribute("Category") == "Error" && e.Value.Contains("ValraTro.xml was not found"));
+                Assert.Contains("*" + HostLayout.UserLineType + ",", File.ReadAllText(Support(host.Newer, "acad.lin")));
+                Assert.True(File.Exists(Path.Combine(host.Newer.RoamingDir, "Plotters", "MyPlotter.pc3")));
+            }
+        }
+
+        [Fact]
         public void UnknownSourceFailsAndMigratesNothing()
         {
             using (var host = new HostFixture())

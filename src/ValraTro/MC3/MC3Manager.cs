@@ -68,8 +68,8 @@ namespace Autodesk.AutoCAD.ValraTro.MC3
 
         public void ShowDapOptInDialog()
         {
-            // Passes a zero owner handle, not MainWindowHandle.
-            mgMLFacade.DisplayDADialog(IntPtr.Zero, false);
+            // The dialog is owned by MainWindowHandle (zero, no owner, unless the caller set it).
+            mgMLFacade.DisplayDADialog(MainWindowHandle, false);
         }
 
         public void UpdateLicenseInfo(MC3LicenseInfo mc3LicenseInfo)
