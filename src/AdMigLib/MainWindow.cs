@@ -87,7 +87,7 @@ namespace AdMigLib
                 {
                     m_sourceBox.Items.Add(data.SourceName);
                 }
-                int index = value.CurruentMigrationData == null ? 0 : Math.Max(0, value.IndexOf(value.CurruentMigrationData));
+                int index = value.CurrentMigrationData == null ? 0 : Math.Max(0, value.IndexOf(value.CurrentMigrationData));
                 // Selecting the release shows its categories (SelectionChanged).
                 m_sourceBox.SelectedIndex = index;
                 m_okButton.IsEnabled = true;
@@ -115,7 +115,7 @@ namespace AdMigLib
             }
             SourceVersionIndex = index;
             AdMigLib.MigrationData data = m_migrationData[index];
-            m_migrationData.CurruentMigrationData = data;
+            m_migrationData.CurrentMigrationData = data;
 
             m_categoryPanel.Children.Clear();
             foreach (string name in data.CategoryNames)

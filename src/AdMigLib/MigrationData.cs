@@ -11,7 +11,7 @@ namespace AdMigLib
         /// <summary>
         /// The data of the release the user chose.
         /// </summary>
-        public MigrationData CurruentMigrationData { get; set; }
+        public MigrationData CurrentMigrationData { get; set; }
     }
 
     /// <summary>

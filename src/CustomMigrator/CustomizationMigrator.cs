@@ -19,15 +19,15 @@ namespace Autodesk.AutoCAD.CustomMigrator
 
         internal static void PrintInstalledProducts()
         {
-            string str = string.Empty;
+            string productList = string.Empty;
             int i = 1;
             foreach (var prodinfo in InstalledProducts)
             {
-                str = str + i.ToString() + ". " + prodinfo.m_version + " " + prodinfo.m_productTagId + ": " + prodinfo.m_installDir + "\n";
+                productList = productList + i.ToString() + ". " + prodinfo.m_version + " " + prodinfo.m_productTagId + ": " + prodinfo.m_installDir + "\n";
                 i++;
             }
-            if (str != string.Empty)
-                System.Windows.Forms.MessageBox.Show(str);
+            if (productList != string.Empty)
+                System.Windows.Forms.MessageBox.Show(productList);
         }
 
         internal static bool GetProductInfoFromRegistryString(string productReg, ProductInfo prodInfo)

@@ -306,14 +306,14 @@ namespace Autodesk.AutoCAD.ImportExportSettings
 
         protected virtual void ShowSuccessMessageToUser()
         {
-            string str = string.Format(LocalResources.GetString("EXPORT_SUCCESS"), this.ExportedZIPFileName);
-            ShowMessage(str, StartupEnv.ProductName);
+            string message = string.Format(LocalResources.GetString("EXPORT_SUCCESS"), this.ExportedZIPFileName);
+            ShowMessage(message, StartupEnv.ProductName);
         }
 
         protected virtual void ShowFailureMessageToUser(SystemException ex)
         {
-            string str = string.Format(LocalResources.GetString("EXPORT_FAILURE"), ex.Message);
-            ShowMessage(str, StartupEnv.ProductName);
+            string message = string.Format(LocalResources.GetString("EXPORT_FAILURE"), ex.Message);
+            ShowMessage(message, StartupEnv.ProductName);
         }
 
         private void ShowMessage(string message, string title)

@@ -13,7 +13,7 @@ namespace Autodesk.AutoCAD.ImportExportSettings
         /// </summary>
         public static void LaunchProductFirst(CustomMigrator.ProductInfo prodInfo, string AppInstallDir, bool ExportMsg)
         {
-            string InstallDir = AppInstallDir + (prodInfo.isAcad ? "acad" : "acadlt") + ".exe";
+            string exePath = AppInstallDir + (prodInfo.isAcad ? "acad" : "acadlt") + ".exe";
 
             CustomMigrator.LaunchDialog launchDlg = new CustomMigrator.LaunchDialog();
 
@@ -30,9 +30,9 @@ namespace Autodesk.AutoCAD.ImportExportSettings
                 launchDlg.messageBody = string.Format(LocalResources.GetString("Import_Launch_Message"), prodInfo.m_productName);
             }
 
-            if (launchDlg.ShowDialog() == DialogResult.OK && File.Exists(InstallDir))
+            if (launchDlg.ShowDialog() == DialogResult.OK && File.Exists(exePath))
             {
-                Process.Start(InstallDir);
+                Process.Start(exePath);
             }
         }
     }

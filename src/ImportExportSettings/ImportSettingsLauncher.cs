@@ -90,7 +90,7 @@ namespace Autodesk.AutoCAD.ImportExportSettings
 
         private void ImportCustomizations()
         {
-            string str = string.Empty;
+            string message = string.Empty;
             bool bOk = false;
 
             if (!StartupEnv.Logger.LogXMLInitialize())
@@ -115,13 +115,13 @@ namespace Autodesk.AutoCAD.ImportExportSettings
             {
                 if (status == -2)
                 {
-                    str = string.Format(LocalResources.GetString("ERROR_NOT_EXPORT_PACKAGE"), StartupEnv.ProductName);
+                    message = string.Format(LocalResources.GetString("ERROR_NOT_EXPORT_PACKAGE"), StartupEnv.ProductName);
                 }
                 else if (status == -1)
                 {
-                    str = LocalResources.GetString("ERROR_UNZIPPING_FILE");
+                    message = LocalResources.GetString("ERROR_UNZIPPING_FILE");
                 }
-                ShowMessage(str, LocalResources.GetString("IMPORT_TITLE"));
+                ShowMessage(message, LocalResources.GetString("IMPORT_TITLE"));
                 StartupEnv.Logger.LogXMLFinalize();
                 return;
             }
@@ -157,11 +157,11 @@ namespace Autodesk.AutoCAD.ImportExportSettings
             }
             if (!bImport)
             {
-                str = string.Format(LocalResources.GetString("ERROR_IMPORT_TYPE"),
-                                    StartupEnv.ProductName,
-                                    StartupEnv.ThisProduct.m_version,
-                                    StartupEnv.ThisProduct.m_languageTag);
-                ShowMessage(str, LocalResources.GetString("IMPORT_TITLE"));
+                message = string.Format(LocalResources.GetString("ERROR_IMPORT_TYPE"),
+                                        StartupEnv.ProductName,
+                                        StartupEnv.ThisProduct.m_version,
+                                        StartupEnv.ThisProduct.m_languageTag);
+                ShowMessage(message, LocalResources.GetString("IMPORT_TITLE"));
                 StartupEnv.ThisProduct.zipInt.closeUnzip();
                 File.Delete(StartupEnv.ThisProduct.dataFile.FileName);
                 StartupEnv.Logger.LogXMLFinalize();
@@ -185,8 +185,8 @@ namespace Autodesk.AutoCAD.ImportExportSettings
                     Application.DoEvents();
 
                     StartupEnv.Logger.LogXMLStartSection(LogSection.SectionImport);
-                    str = string.Format(LocalResources.GetString("IMPORT_FILE"), ImportSettings.ImportFileName);
-                    StartupEnv.Logger.LogXMLElement(LogOperation.Summary, LogCategory.Information, str);
+                    message = string.Format(LocalResources.GetString("IMPORT_FILE"), ImportSettings.ImportFileName);
+                    StartupEnv.Logger.LogXMLElement(LogOperation.Summary, LogCategory.Information, message);
 
                     string profileMigratorPath = ProductSpecificFilePaths.Instance.GetProductSpecificFilePath("ValraTro.xml");
                     ProfileMigrator = new ProfileMigrator(profileMigratorPath);
@@ -240,9 +240,9 @@ namespace Autodesk.AutoCAD.ImportExportSettings
             }
             catch (System.Exception exception)
             {
-                str = string.Format(LocalResources.GetString("ERROR_UNKNOWN"), exception.Message);
-                StartupEnv.Logger.LogXMLElement(LogOperation.Error, LogCategory.Error, str);
-                StartupEnv.Logger.Log2File(str);
+                message = string.Format(LocalResources.GetString("ERROR_UNKNOWN"), exception.Message);
+                StartupEnv.Logger.LogXMLElement(LogOperation.Error, LogCategory.Error, message);
+                StartupEnv.Logger.Log2File(message);
                 CM.Migrator.m_bErrors = true;
             }
             finally
@@ -274,17 +274,17 @@ namespace Autodesk.AutoCAD.ImportExportSettings
         {
             StartupEnv.Logger.LogXMLFinalize();
 
-            string str;
+            string message;
             ImportDialog imDialog = new ImportDialog();
             if (noErrors)
             {
-                str = string.Format(LocalResources.GetString("IMPORT_LOG_LOCATION"), StartupEnv.Logger.XmlLogger.LogFile);
-                imDialog.labelLogText = str;
+                message = string.Format(LocalResources.GetString("IMPORT_LOG_LOCATION"), StartupEnv.Logger.XmlLogger.LogFile);
+                imDialog.labelLogText = message;
             }
             else
             {
-                str = LocalResources.GetString("IMPORT_FAILURE");
-                imDialog.successMsg = str;
+                message = LocalResources.GetString("IMPORT_FAILURE");
+                imDialog.successMsg = message;
             }
 
             if (!SilentMode)
@@ -429,8 +429,8 @@ namespace Autodesk.AutoCAD.ImportExportSettings
             }
             catch (System.Exception)
             {
-                string str = LocalResources.GetString("LOG_ERROR_IMPORT_MATERIAL_LIB");
-                StartupEnv.Logger.LogXMLElement(LogOperation.Info, LogCategory.Error, str);
+                string message = LocalResources.GetString("LOG_ERROR_IMPORT_MATERIAL_LIB");
+                StartupEnv.Logger.LogXMLElement(LogOperation.Info, LogCategory.Error, message);
                 CM.Migrator.m_bErrors = true;
             }
         }

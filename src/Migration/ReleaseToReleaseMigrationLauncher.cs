@@ -96,34 +96,34 @@ namespace Autodesk.AutoCAD.Migration
                 }
             }
 
-            var m_releaseMigrator = new ReleaseToReleaseMigrator(this.StartupEnv, this.SkipAcadCheck);
+            var releaseMigrator = new ReleaseToReleaseMigrator(this.StartupEnv, this.SkipAcadCheck);
             if (SilentMode)
             {
                 // Silent runs depend on the requested source version being accepted. This is the
                 // only path in this method that returns Failed.
-                if (!m_releaseMigrator.SetFromVersion(FromVersion))
+                if (!releaseMigrator.SetFromVersion(FromVersion))
                 {
                     return LaunchResult.Failed;
                 }
                     
-                m_releaseMigrator.Migrate();
+                releaseMigrator.Migrate();
             }
             else
             {
                 // The window path always reports Succeeded, whether the user cancels or the
                 // migration fails.
-                ModernUIEntry(m_releaseMigrator);
+                ModernUIEntry(releaseMigrator);
             }
             return LaunchResult.Succeeded;
         }
 
-        private void HelpCommand(ReleaseToReleaseMigrator m_releaseMigrator)
+        private void HelpCommand(ReleaseToReleaseMigrator releaseMigrator)
         {
             string strEntryAssemblyPath = Assembly.GetEntryAssembly().Location;
             string htmHelpID;
             // Help file sits in a help folder beside the entry executable. For an exe in C:\App\
             // with product id P, this gives C:\App\help\P_sig.chm.
-            string strHelpFilePath = strEntryAssemblyPath.Substring(0, strEntryAssemblyPath.LastIndexOf("\\", System.StringComparison.Ordinal) + 1) + "help\\" + m_releaseMigrator.ProdInfo.m_productId + "_sig.chm";
+            string strHelpFilePath = strEntryAssemblyPath.Substring(0, strEntryAssemblyPath.LastIndexOf("\\", System.StringComparison.Ordinal) + 1) + "help\\" + releaseMigrator.ProdInfo.m_productId + "_sig.chm";
             bool isOffline = false;
 
             // A local compiled help file is opened by topic. Otherwise web help is used with a
@@ -138,10 +138,10 @@ namespace Autodesk.AutoCAD.Migration
                 // LocalHelpPath is read from HKLM under the destination product's registry root.
                 // If it is unset, or its index.html is missing, help\index.html beside the
                 // executable is used.
-                using (RegistryKey HKLMkeyis = Registry.LocalMachine.OpenSubKey(m_releaseMigrator.Migrator.destProductInfo().m_regRootKey, false))
+                using (RegistryKey hklmKey = Registry.LocalMachine.OpenSubKey(releaseMigrator.Migrator.destProductInfo().m_regRootKey, false))
                 {
-                    if (HKLMkeyis != null)
-                        using (RegistryKey cadManagerControlKey = HKLMkeyis.OpenSubKey(@"CadManagerControl\Help"))
+                    if (hklmKey != null)
+                        using (RegistryKey cadManagerControlKey = hklmKey.OpenSubKey(@"CadManagerControl\Help"))
                         {
                             if (cadManagerControlKey != null)
                                 localHelpPath = (string)cadManagerControlKey.GetValue("LocalHelpPath", string.Empty);   
@@ -166,10 +166,10 @@ namespace Autodesk.AutoCAD.Migration
             }
 
             // Vertical migrations handle help themselves and receive the same path and topic id.
-            if (m_releaseMigrator.VertManager.IsVerticalMigration)
+            if (releaseMigrator.VertManager.IsVerticalMigration)
             {
                 object[] args = { null, strHelpFilePath, htmHelpID };
-                m_releaseMigrator.VertManager.CallVerticalMigration("VerticalHelp", args);
+                releaseMigrator.VertManager.CallVerticalMigration("VerticalHelp", args);
             }
             else
             {
@@ -208,7 +208,7 @@ namespace Autodesk.AutoCAD.Migration
                 if (window.DialogResult == true)
                 {
                     window.Cursor = System.Windows.Input.Cursors.Wait;
-                    bAnyChecked = FillMigrationOptions(window.MigrationData.CurruentMigrationData, r2rmigrator);
+                    bAnyChecked = FillMigrationOptions(window.MigrationData.CurrentMigrationData, r2rmigrator);
 
                     if (bAnyChecked)
                     {

@@ -146,8 +146,7 @@ public class ResetSettingsLauncher : FeatureLauncher
             Environment.SetEnvironmentVariable("ValraTro_SuppressMigration",
                 "true", EnvironmentVariableTarget.Process);
 
-            // Only runs after a wipe, and sets the same process variable that the migration check
-            // reads on the next start.
+            // Only runs after a wipe: records the reset for the usage data.
             logResetDAP();
 
             this.LaunchProduct();

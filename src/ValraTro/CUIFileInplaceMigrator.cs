@@ -38,8 +38,7 @@ namespace Autodesk.AutoCAD.ValraTro
         {
             // For example, a product id of "ACAD" gives "acad.cuix".
             string supportName = m_startupEnv.ThisProduct.m_productId.ToLower() + ".cuix";
-            string fullName = Migrator.FindFirstDefaultSupportFile(m_startupEnv.ThisProduct.isAcad, supportName, m_startupEnv.ThisProduct.m_regRootKey);
-            return fullName;
+            return Migrator.FindFirstDefaultSupportFile(m_startupEnv.ThisProduct.isAcad, supportName, m_startupEnv.ThisProduct.m_regRootKey);
         }
 
         public bool Merge()

@@ -105,10 +105,10 @@ namespace Autodesk.AutoCAD.ValraTro
         {
             // Only items that reference a macro are checked; an item with no macro reference, or a
             // null MacroID, always passes.
-            IReference validMacroReference = item as IReference;
-            if (validMacroReference != null
-                && validMacroReference.MacroID != null
-                && TargetCS.FindMenuMacro(validMacroReference.MacroID) == null)
+            IReference macroReference = item as IReference;
+            if (macroReference != null
+                && macroReference.MacroID != null
+                && TargetCS.FindMenuMacro(macroReference.MacroID) == null)
             {
                 return false;
             }
@@ -182,7 +182,7 @@ namespace Autodesk.AutoCAD.ValraTro
                             if (newItemPosition - lookBackIndex < 0)
                                 break;
 
-                            targetPrevItem = targetCollection[(int)(newItemPosition - lookBackIndex)];
+                            targetPrevItem = targetCollection[newItemPosition - lookBackIndex];
                             if (targetPrevItem != null && targetPrevItem.ElementID != null)
                             {
                                 //looking back make item tend to locate in front of its prev sibling
@@ -208,7 +208,7 @@ namespace Autodesk.AutoCAD.ValraTro
                             // Stores the source anchor and the distance to it rather than the
                             // looked-back target item, so placement is computed against the
                             // rebuilt container.
-                            loc.insertAfter = sourceCollection[(int)sourceIndex];
+                            loc.insertAfter = sourceCollection[sourceIndex];
                             loc.offset = lookBackIndex;
                         }
                         else

@@ -125,10 +125,10 @@ namespace Autodesk.AutoCAD.ValraTro
                 disposables.AddDisposableObject(SourceHelper);
                 disposables.AddDisposableObject(TargetHelper);
 
-                SourceHelper.LoadSheme(sourceInfo);
+                SourceHelper.LoadScheme(sourceInfo);
                 LogHelper.LogMessage("Source Scheme was successfully loaded.");
 
-                TargetHelper.LoadSheme(targetInfo);
+                TargetHelper.LoadScheme(targetInfo);
                 LogHelper.LogMessage("Target scheme was successfully loaded.");
 
                 // validate the items inside scheme.
@@ -573,9 +573,7 @@ namespace Autodesk.AutoCAD.ValraTro
         {
             // the encoded file paths are decoded for both Personal and Support folders, using target product info.
             // since target paths are not encoded, best way to copy is to decode all paths using source info and encode using target info.
-            string path = TargetProductInfo.EnvVars.Expand(SourceProductInfo.EnvVars.Encode(sourcePath));
-
-            return path;
+            return TargetProductInfo.EnvVars.Expand(SourceProductInfo.EnvVars.Encode(sourcePath));
         }
 
         /// <summary>

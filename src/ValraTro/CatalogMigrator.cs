@@ -72,7 +72,7 @@ namespace Autodesk.AutoCAD.ValraTro
         /// Any load failure is swallowed and reported as false. Scheme may then be left partly
         /// loaded, and Dispose still unloads it.
         /// </summary>
-        public bool LoadSheme(SchemeInfo si)
+        public bool LoadScheme(SchemeInfo si)
         {
             if (si == null)
             {
@@ -106,22 +106,22 @@ namespace Autodesk.AutoCAD.ValraTro
         /// <summary>
         /// Shapes and stock tools are loaded before content. An empty or null path skips that set.
         /// </summary>
-        void LoadCatalogSets(Scheme sheme, SchemeInfo si)
+        void LoadCatalogSets(Scheme scheme, SchemeInfo si)
         {
             if (!string.IsNullOrEmpty(si.ShapeCatalogFile))
             {
-                CatalogSet set = sheme.GetCatalogSet(CatalogTypeFlags.Shapes);
+                CatalogSet set = scheme.GetCatalogSet(CatalogTypeFlags.Shapes);
                 LoadCatalogSet(set, si.ShapeCatalogFile);
             }
 
             if (!string.IsNullOrEmpty(si.StockToolCatalogPath))
             {
-                CatalogSet set = sheme.GetCatalogSet(CatalogTypeFlags.Stock);
+                CatalogSet set = scheme.GetCatalogSet(CatalogTypeFlags.Stock);
                 LoadCatalogSet(set, si.StockToolCatalogPath);
             }
             if (!string.IsNullOrEmpty(si.CatalogPath))
             {
-                CatalogSet set = sheme.GetCatalogSet(CatalogTypeFlags.Content);
+                CatalogSet set = scheme.GetCatalogSet(CatalogTypeFlags.Content);
                 LoadCatalogSet(set, si.CatalogPath);
             }
         }

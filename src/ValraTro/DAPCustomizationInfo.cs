@@ -11,9 +11,9 @@ namespace Autodesk.AutoCAD.ValraTro
         public Autodesk.AutoCAD.Customization.CustomizationElement CustElement;
         public Autodesk.AutoCAD.Customization.CustomizationElement insertAfter;
         public int offset;
-        public CustElementLocation(Autodesk.AutoCAD.Customization.CustomizationElement CEin)
+        public CustElementLocation(Autodesk.AutoCAD.Customization.CustomizationElement custElement)
         {
-            CustElement = CEin;
+            CustElement = custElement;
             insertAfter = null; offset = 0;
         }
 

@@ -551,10 +551,10 @@ namespace Autodesk.AutoCAD.ValraTro
             //Then check my children
             if (IsContainer(element))
             {
-                foreach (object experi in AsContainer(element))
+                foreach (object child in AsContainer(element))
                 {
                     // Children that are not versionable are skipped and never count as modified.
-                    Autodesk.AutoCAD.Customization.VersionableElement verEle = experi as
+                    Autodesk.AutoCAD.Customization.VersionableElement verEle = child as
                         Autodesk.AutoCAD.Customization.VersionableElement;
 
                     if (null != verEle && verEle.DeepCheckModifications())

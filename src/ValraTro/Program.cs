@@ -20,7 +20,7 @@ namespace Autodesk.AutoCAD.ValraTro
         /// This is true when this run found no DAP marker file. It makes CollectDAP gather
         /// customization info even without /dap.
         /// </summary>
-        private static bool IsDAPFirstRunFile = false;
+        private static bool IsDAPFirstRun = false;
 
         private static CommandLineParser cmdLineParser = new CommandLineParser();
 
@@ -131,7 +131,7 @@ namespace Autodesk.AutoCAD.ValraTro
         {
             try
             {
-                if (cmdLineParser.DapMode || IsDAPFirstRunFile)
+                if (cmdLineParser.DapMode || IsDAPFirstRun)
                 {
                     EnumProductsAndCollectCustomizationInfo();
                 }
@@ -181,8 +181,8 @@ namespace Autodesk.AutoCAD.ValraTro
                 // SuppressMigration exit and DAPInit altogether.
                 if (String.IsNullOrEmpty(Environment.GetEnvironmentVariable("ValraTro_SuppressMC3")))
                 {
-                    IsDAPFirstRunFile = !CheckDAPAlreadyDone();
-                    if (IsDAPFirstRunFile)
+                    IsDAPFirstRun = !CheckDAPAlreadyDone();
+                    if (IsDAPFirstRun)
                     {
                         // The marker is written before any migration, so later runs see first-run
                         // DAP as done even if this run fails.
@@ -233,8 +233,7 @@ namespace Autodesk.AutoCAD.ValraTro
                     }
 
                     // The launcher's exit code is returned unchanged.
-                    int resetupExitCode = resetSettingsLauncher.Launch();
-                    return resetupExitCode;
+                    return resetSettingsLauncher.Launch();
                 }
 
                 // Default return code. 

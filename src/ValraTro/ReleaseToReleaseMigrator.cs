@@ -588,10 +588,10 @@ namespace Autodesk.AutoCAD.ValraTro
 
                     // Map to pair partial cui files with their corresponding cuix files which got the cascaded partial file updated
                     // This map should be simple, so there should be not many each batch
-                    var m_filesMap = new Hashtable();
+                    var filesMap = new Hashtable();
 
                     // Map for regular CUI files
-                    var m_mainFilesMap = new Hashtable();
+                    var mainFilesMap = new Hashtable();
 
                     foreach (string menu in menuFiles)
                     {
@@ -670,22 +670,22 @@ namespace Autodesk.AutoCAD.ValraTro
 
                                 // Since regular CUI files refer to partial CUI files, we need to keep a list of the CUIX files refering to
                                 // the CUI partial file in order to remove or add partial CUI files
-                                m_filesMap.Add(cuiFile, new List<CUIFileMigrator>());
+                                filesMap.Add(cuiFile, new List<CUIFileMigrator>());
 
                                 foreach (string partial in cuiFile.GetPartialsFromSource())
                                 {
                                     // A partial is collected once per call (the comparison ignores
                                     // case). The first main file that references it becomes its
-                                    // parent in m_mainFilesMap.
+                                    // parent in mainFilesMap.
                                     if (partial.Length > 1 && !cuiPartialFilesMigrated.Contains(partial, true))
                                     {
                                         // ignore FusionPortal file in vertical
                                         if (!srcProdInfo.IsBeforeJaws() || string.Compare(partial, "AcFusion.cuix", StringComparison.OrdinalIgnoreCase) != 0)
                                         {
                                             cuiPartialFilesMigrated.Add(partial);
-                                            if (!m_mainFilesMap.Contains(partial))
+                                            if (!mainFilesMap.Contains(partial))
                                             {
-                                                m_mainFilesMap.Add(partial, cuiFile);
+                                                mainFilesMap.Add(partial, cuiFile);
                                             }
                                         }
                                     }
@@ -726,9 +726,9 @@ namespace Autodesk.AutoCAD.ValraTro
                             if (setFinalTargetResult != CUIFileMigrator.SetFinalTargetResult.Error)
                             {
                                 CUIFileMigrator parentCUIFile = null;
-                                if (m_mainFilesMap.Contains(partial))
+                                if (mainFilesMap.Contains(partial))
                                 {
-                                    parentCUIFile = m_mainFilesMap[partial] as CUIFileMigrator;
+                                    parentCUIFile = mainFilesMap[partial] as CUIFileMigrator;
                                 }
 
                                 // The parent is set before any merge so that the merge can work
@@ -745,7 +745,7 @@ namespace Autodesk.AutoCAD.ValraTro
 
                                 // When the partial has no parent in this call, the lookup gives
                                 // null and the partial is not recorded against any main file.
-                                var partials = m_filesMap[parentCUIFile] as IList<CUIFileMigrator>;
+                                var partials = filesMap[parentCUIFile] as IList<CUIFileMigrator>;
                                 if (partials != null)
                                     partials.Add(cuiPartial);
 
@@ -765,9 +765,9 @@ namespace Autodesk.AutoCAD.ValraTro
                     }
 
                     // Remove partial files in main cui files from source that are not found in target
-                    foreach (CUIFileMigrator cuiFile in m_filesMap.Keys)
+                    foreach (CUIFileMigrator cuiFile in filesMap.Keys)
                     {
-                        CUIFileMigrator.RemoveUnresolvedReferences(cuiFile, m_filesMap[cuiFile] as IList<CUIFileMigrator>);
+                        CUIFileMigrator.RemoveUnresolvedReferences(cuiFile, filesMap[cuiFile] as IList<CUIFileMigrator>);
                     }
 
                     // Remove installedApplications section in Carlisle CUI target if exists
@@ -1592,16 +1592,16 @@ namespace Autodesk.AutoCAD.ValraTro
 
 
             // Add these for the two available environment vars
-            string[] stateOfTheArt = CreateFileList(srcProdInfo, src, "stb");
-            if (stateOfTheArt != null)
+            string[] printerStyleSheetFilesList = CreateFileList(srcProdInfo, src, "stb");
+            if (printerStyleSheetFilesList != null)
             {
-                printerStyleSheetFiles.AddRange(stateOfTheArt);
+                printerStyleSheetFiles.AddRange(printerStyleSheetFilesList);
             }
 
-            stateOfTheArt = CreateFileList(srcProdInfo, src, "ctb");
-            if (stateOfTheArt != null)
+            printerStyleSheetFilesList = CreateFileList(srcProdInfo, src, "ctb");
+            if (printerStyleSheetFilesList != null)
             {
-                printerStyleSheetFiles.AddRange(stateOfTheArt);
+                printerStyleSheetFiles.AddRange(printerStyleSheetFilesList);
             }
 
             string logMessage = string.Empty;
@@ -1696,9 +1696,9 @@ namespace Autodesk.AutoCAD.ValraTro
 
             foreach (var subDir in dir.GetDirectories())
             {
-                var subDirTempaltes = CreateFileList(prodInfo, subDir.FullName, "dwt");
-                subDirTempaltes = subDirTempaltes == null ? new string[0] : subDirTempaltes;
-                templates = templates.Concat(subDirTempaltes).ToArray();
+                var subDirTemplates = CreateFileList(prodInfo, subDir.FullName, "dwt");
+                subDirTemplates = subDirTemplates == null ? new string[0] : subDirTemplates;
+                templates = templates.Concat(subDirTemplates).ToArray();
             }
 
             return templates;
@@ -1739,31 +1739,31 @@ namespace Autodesk.AutoCAD.ValraTro
 
         private void LogSummaryReport_GeneralInformation(SummaryReportLogData log, ProductInfo srcInfo, ProductInfo destInfo)
         {
-            String s1 = srcInfo.m_productName;
-            log.AddGeneralXMLElement(SummaryReportLogSection.ADMigrationIntro, LogOperation.Migrate, SummaryReportLogCategory.srcProduct, s1);
+            String srcProductName = srcInfo.m_productName;
+            log.AddGeneralXMLElement(SummaryReportLogSection.ADMigrationIntro, LogOperation.Migrate, SummaryReportLogCategory.srcProduct, srcProductName);
 
-            String s2 = destInfo.m_productName;
-            log.AddGeneralXMLElement(SummaryReportLogSection.ADMigrationIntro, LogOperation.Migrate, SummaryReportLogCategory.destProduct, s2);
+            String destProductName = destInfo.m_productName;
+            log.AddGeneralXMLElement(SummaryReportLogSection.ADMigrationIntro, LogOperation.Migrate, SummaryReportLogCategory.destProduct, destProductName);
 
-            String s3 = DateTime.Now.ToString();
-            log.AddGeneralXMLElement(SummaryReportLogSection.ADMigrationIntro, LogOperation.Migrate, SummaryReportLogCategory.time, s3);
+            String migrationTime = DateTime.Now.ToString();
+            log.AddGeneralXMLElement(SummaryReportLogSection.ADMigrationIntro, LogOperation.Migrate, SummaryReportLogCategory.time, migrationTime);
 
-            String s4 = LocalResources.GetString("LOG_HEADER3");
-            s4 = String.Format(s4, destInfo.m_productName);
-            log.AddGeneralXMLElement(SummaryReportLogSection.ADMigrationIntro, LogOperation.Migrate, SummaryReportLogCategory.thanks, s4);
+            String thanksMessage = LocalResources.GetString("LOG_HEADER3");
+            thanksMessage = String.Format(thanksMessage, destInfo.m_productName);
+            log.AddGeneralXMLElement(SummaryReportLogSection.ADMigrationIntro, LogOperation.Migrate, SummaryReportLogCategory.thanks, thanksMessage);
         }
 
         private void LogSummaryReport_ProfileCount(SummaryReportLogData log, int nProfileCount)
         {
-            String s5 = LocalResources.GetString("PROFILE_MIGRATED_COUNT");
-            s5 = String.Format(s5, nProfileCount);
-            log.AddGeneralXMLElement(SummaryReportLogSection.Profiles, LogOperation.Migrate, SummaryReportLogCategory.NewConvertedFile, s5);
+            String profileCountMessage = LocalResources.GetString("PROFILE_MIGRATED_COUNT");
+            profileCountMessage = String.Format(profileCountMessage, nProfileCount);
+            log.AddGeneralXMLElement(SummaryReportLogSection.Profiles, LogOperation.Migrate, SummaryReportLogCategory.NewConvertedFile, profileCountMessage);
         }
 
         private void LogSummaryReport_DefaultProfileName(SummaryReportLogData log, ProductInfo prodInfo)
         {
-            String s6 = Migrator.GetDefaultProfile(prodInfo.m_regRootKey);
-            log.AddGeneralXMLElement(SummaryReportLogSection.Profiles, LogOperation.Migrate, SummaryReportLogCategory.ProfileName, s6);
+            String defaultProfileName = Migrator.GetDefaultProfile(prodInfo.m_regRootKey);
+            log.AddGeneralXMLElement(SummaryReportLogSection.Profiles, LogOperation.Migrate, SummaryReportLogCategory.ProfileName, defaultProfileName);
         }
 
         private void InitProfileEnvs(ProductInfo prodInfo)
@@ -1809,7 +1809,7 @@ namespace Autodesk.AutoCAD.ValraTro
         {
             try
             {
-                string str, str2;
+                string logMessage, viewLogPrompt;
                 if (VertManager.IsVerticalMigration)
                 {
                     try
@@ -1820,31 +1820,31 @@ namespace Autodesk.AutoCAD.ValraTro
                     }
                     catch (Exception exc)
                     {
-                        str = String.Format(LocalResources.GetString("ERROR_ACAD_VERTICAL"), ProdInfo.m_productId.ToLower(), exc.Message);
-                        Logger.Log2File(str);
-                        Logger.LogXMLElement(LogOperation.Migrate, LogCategory.Error, str);
+                        logMessage = String.Format(LocalResources.GetString("ERROR_ACAD_VERTICAL"), ProdInfo.m_productId.ToLower(), exc.Message);
+                        Logger.Log2File(logMessage);
+                        Logger.LogXMLElement(LogOperation.Migrate, LogCategory.Error, logMessage);
                         Migrator.m_bErrors = true;
                     }
                 }
 
                 if (Migrator.m_bErrors)
                 {
-                    str = String.Format(LocalResources.GetString("LOG_FINISHED_ERRORS"), System.DateTime.Now);
-                    Logger.Log2File(str);
+                    logMessage = String.Format(LocalResources.GetString("LOG_FINISHED_ERRORS"), System.DateTime.Now);
+                    Logger.Log2File(logMessage);
                     // Only the error branch opens the FinishMigration section, and it is not
                     // closed here; LogXMLFinalize in the finally block runs after it.
                     Logger.LogXMLStartSection(LogSection.FinishMigration);
-                    Logger.LogXMLElement(LogOperation.Migrate, LogCategory.Summary, str);
-                    str2 = LocalResources.GetString("ERROR_VIEW");
+                    Logger.LogXMLElement(LogOperation.Migrate, LogCategory.Summary, logMessage);
+                    viewLogPrompt = LocalResources.GetString("ERROR_VIEW");
                 }
                 else
                 {
-                    str = String.Format(LocalResources.GetString("LOG_FINISHED_OK"), System.DateTime.Now);
+                    logMessage = String.Format(LocalResources.GetString("LOG_FINISHED_OK"), System.DateTime.Now);
                     if (Logger == null) MessageBox.Show("logger is null");
-                    Logger.Log2File(str);
+                    Logger.Log2File(logMessage);
 
-                    Logger.LogXMLElement(LogOperation.Migrate, LogCategory.Summary, str);
-                    str2 = LocalResources.GetString("SUCCESS_VIEW");
+                    Logger.LogXMLElement(LogOperation.Migrate, LogCategory.Summary, logMessage);
+                    viewLogPrompt = LocalResources.GetString("SUCCESS_VIEW");
                 }
                 if (!silentMode)
                 {
@@ -1852,7 +1852,7 @@ namespace Autodesk.AutoCAD.ValraTro
                     // In silent mode it is never converted.
                     ConvertSummaryReportToXML();
 
-                    DialogResult dlgResult = MessageBox.Show(str2, title, MessageBoxButtons.YesNo,
+                    DialogResult dlgResult = MessageBox.Show(viewLogPrompt, title, MessageBoxButtons.YesNo,
                             MessageBoxIcon.Information);
 
                     if (dlgResult == DialogResult.Yes)

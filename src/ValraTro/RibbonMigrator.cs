@@ -60,9 +60,9 @@ namespace Autodesk.AutoCAD.ValraTro
         private void UpdateRibbonRefIDs()
         {
             // Update TabSources references to panels if UIDs changed.
-            foreach (RibbonTabSource sourceTabSource in TargetCS.MenuGroup.RibbonRoot.RibbonTabSources)
+            foreach (RibbonTabSource targetTabSource in TargetCS.MenuGroup.RibbonRoot.RibbonTabSources)
             {
-                foreach (RibbonPanelSourceReference refPanel in sourceTabSource.Items)
+                foreach (RibbonPanelSourceReference refPanel in targetTabSource.Items)
                 {
                     if (UIDMap.ContainsKey(refPanel.PanelId))
                     {
@@ -74,28 +74,28 @@ namespace Autodesk.AutoCAD.ValraTro
             }
 
             // Update Tabs in RibbonTabSelector
-            foreach (RibbonTabSelector sourceTabSelector in TargetCS.MenuGroup.RibbonRoot.RibbonTabSelectors)
+            foreach (RibbonTabSelector targetTabSelector in TargetCS.MenuGroup.RibbonRoot.RibbonTabSelectors)
             {
                 // Matches are gathered first and changed afterwards, so the selector is not
                 // modified while its Tabs are being enumerated.
-                StringCollection sourceTabSourceRefences = new StringCollection();
+                StringCollection sourceTabSourceReferences = new StringCollection();
 
-                foreach (string ctsTab in sourceTabSelector.Tabs)
+                foreach (string ctsTab in targetTabSelector.Tabs)
                 {
                     if (UIDMap.ContainsKey(ctsTab))
                     {
-                        sourceTabSourceRefences.Add(ctsTab);
+                        sourceTabSourceReferences.Add(ctsTab);
                     }
                 }
 
-                foreach (string tabSouceRef in sourceTabSourceRefences)
+                foreach (string tabSourceRef in sourceTabSourceReferences)
                 {
-                    sourceTabSelector.Remove(tabSouceRef);
+                    targetTabSelector.Remove(tabSourceRef);
                     // The mapped ID is appended rather than put back in the old position, so
                     // remapped tabs can change order.
-                    sourceTabSelector.Append(UIDMap[tabSouceRef]);
+                    targetTabSelector.Append(UIDMap[tabSourceRef]);
                     LogHelper.LogMessage("The source tab[{0}] matches target tab[{1}], so the tab reference was updated.",
-                                                    tabSouceRef, UIDMap[tabSouceRef]);
+                                                    tabSourceRef, UIDMap[tabSourceRef]);
                 }
             }
 

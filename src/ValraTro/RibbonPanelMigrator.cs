@@ -648,11 +648,11 @@ public class RibbonPanelMigrator : AbstractCUIMigrator
             }
             else
             {
-                var index = panel.AsContainer().Count;
+                var itemCount = panel.AsContainer().Count;
 
-                if (0 == index) { return null; }
+                if (0 == itemCount) { return null; }
 
-                return panel.AsContainer()[index - 1] as RibbonRow;
+                return panel.AsContainer()[itemCount - 1] as RibbonRow;
             }
         }
 

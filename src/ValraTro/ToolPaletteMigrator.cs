@@ -202,7 +202,7 @@ namespace Autodesk.AutoCAD.ValraTro
                 sourceToolPaletteFileLocations[i] = CatalogExtensionMethods.PurgePath(sourceToolPaletteFileLocations[i]);
             }
 
-            string errorMessage = "";
+            string summaryMessage = "";
             var paletteCount = 0;
 
             foreach(var u in sourceToolPaletteFileLocations)
@@ -216,18 +216,18 @@ namespace Autodesk.AutoCAD.ValraTro
                     var catalogFolder = Path.GetDirectoryName(sourceCatalogFilePath);
                     if(string.Equals(sourceToolPaletteFileLocationEntry, catalogFolder, StringComparison.CurrentCultureIgnoreCase))
                     {
-                        errorMessage = string.Format(LocalResources.GetString("TOOLPALETTE_CATALOG_MIGRATED"), sourceCatalogFilePath, MigratedCatalogs[sourceCatalogFilePath]);
-                        Autodesk.AutoCAD.CustomMigrator.SummaryReportLogUtil.LogData.AddToolPaletteXMLElement(profileName, schemeName, LogOperation.log_Task_Succeeded, SummaryReportLogCategory.CatalogMigration, errorMessage);
+                        summaryMessage = string.Format(LocalResources.GetString("TOOLPALETTE_CATALOG_MIGRATED"), sourceCatalogFilePath, MigratedCatalogs[sourceCatalogFilePath]);
+                        Autodesk.AutoCAD.CustomMigrator.SummaryReportLogUtil.LogData.AddToolPaletteXMLElement(profileName, schemeName, LogOperation.log_Task_Succeeded, SummaryReportLogCategory.CatalogMigration, summaryMessage);
                         paletteCount++;
                     }
                 }
             }
-            errorMessage = string.Format(LocalResources.GetString("TOOLPALETTE_CATELOG_COUNT_MIGRATED"), paletteCount, schemeName);
-            Autodesk.AutoCAD.CustomMigrator.SummaryReportLogUtil.LogData.AddToolPaletteXMLElement(profileName, schemeName, LogOperation.log_Task_Succeeded, SummaryReportLogCategory.CatalogCountMigrated, errorMessage);
+            summaryMessage = string.Format(LocalResources.GetString("TOOLPALETTE_CATELOG_COUNT_MIGRATED"), paletteCount, schemeName);
+            Autodesk.AutoCAD.CustomMigrator.SummaryReportLogUtil.LogData.AddToolPaletteXMLElement(profileName, schemeName, LogOperation.log_Task_Succeeded, SummaryReportLogCategory.CatalogCountMigrated, summaryMessage);
 
-            foreach(var str in this.ErrorMessages)
+            foreach(var errorMessage in this.ErrorMessages)
             {
-                Autodesk.AutoCAD.CustomMigrator.SummaryReportLogUtil.LogData.AddToolPaletteXMLElement(profileName, schemeName, LogOperation.log_Task_Failed, SummaryReportLogCategory.Error, str);
+                Autodesk.AutoCAD.CustomMigrator.SummaryReportLogUtil.LogData.AddToolPaletteXMLElement(profileName, schemeName, LogOperation.log_Task_Failed, SummaryReportLogCategory.Error, errorMessage);
             }
             // Cleared so the errors of this scheme are not reported again under the next scheme.
             this.ErrorMessages.Clear();
@@ -300,8 +300,8 @@ namespace Autodesk.AutoCAD.ValraTro
                 Directory.Delete(targetToolPaletteLocation, true);
             }
 
-            var shippedFilesAvailable = GetUserDataCacheTPFolder(schemeName);
-            RecursivelyCopyDirectory(shippedFilesAvailable, targetToolPaletteLocation);
+            var userDataCacheFolder = GetUserDataCacheTPFolder(schemeName);
+            RecursivelyCopyDirectory(userDataCacheFolder, targetToolPaletteLocation);
         }
 
         protected virtual string[] GetSchemeNames()

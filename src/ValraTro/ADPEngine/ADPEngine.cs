@@ -40,8 +40,7 @@ namespace Autodesk.AutoCAD.ValraTro.ADPEngine
         }
         public static TelemetryEvent newWaypoint(string wName)
         {
-            TelemetryEvent te = new TelemetryEvent(wName, "waypoint");
-            return te;
+            return new TelemetryEvent(wName, "waypoint");
         }
      
         /// <summary>
@@ -85,7 +84,7 @@ namespace Autodesk.AutoCAD.ValraTro.ADPEngine
             string fileName = System.IO.Path.Combine(dllDir, "Migrator\\Valratro_upi.xml");
 
             ProductInformation product = new ProductInformation();
-            if (!getProductionInformation(fileName,ref product))
+            if (!getProductInformation(fileName,ref product))
             {
                 return false;
             }
@@ -127,7 +126,7 @@ namespace Autodesk.AutoCAD.ValraTro.ADPEngine
         /// <summary>
         /// Any failure while loading or walking the file returns false, leaving prod partly filled.
         /// </summary>
-        public static bool getProductionInformation(string filename, ref ProductInformation prod)
+        public static bool getProductInformation(string filename, ref ProductInformation prod)
         {
             try
             {

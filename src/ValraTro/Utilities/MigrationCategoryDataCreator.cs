@@ -38,7 +38,7 @@ namespace Autodesk.AutoCAD.ValraTro.Utilities
             {
                 collection.Add(CreateData(version));
             }
-            collection.CurruentMigrationData = collection[0];
+            collection.CurrentMigrationData = collection[0];
             return collection;
         }
 
